@@ -15,7 +15,7 @@ dotnet build CalmeTix.sln -v q -nologo
 
 # PostgreSQL, and the database loaded afresh
 read -r pgver pgname _ _ _ pgdata _ < <(pg_lsclusters -h | head -n 1)
-if pg_ctlcluster "$pgver" "$pgname" start 2>/dev/null; then
+if pg_ctlcluster "$pgver" "$pgname" start >/dev/null 2>&1; then
     head -n 1 "$pgdata/postmaster.pid" >.run/postgres.pid
 fi
 runuser -u postgres -- psql -q -c "do \$\$ begin if not exists (select from pg_roles where rolname = 'calmetix') then create role calmetix login password 'calmetix'; end if; end \$\$"

@@ -70,10 +70,10 @@ namespace CalmeTix.Tests
             return Post(fields);
         }
 
-        /// <summary>The messages of the page's alert() calls.</summary>
+        /// <summary>The messages that the code-behinds alert: Alert_GoURL's and the startup scripts'.</summary>
         public List<string> Alerts
         {
-            get { return Regex.Matches(Html, "alert ?\\([\"']([^\"']*)[\"']\\)").Cast<Match>().Select(m => m.Groups[1].Value).ToList(); }
+            get { return Regex.Matches(Html, "alert \\(\"([^\"]*)\"\\)|<script>alert\\('([^']*)'\\)").Cast<Match>().Select(m => m.Groups[1].Value + m.Groups[2].Value).ToList(); }
         }
 
         /// <summary>Follows the window.location.href that Alert_GoURL writes.</summary>
