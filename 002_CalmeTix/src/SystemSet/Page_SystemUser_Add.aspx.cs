@@ -148,7 +148,7 @@ namespace CalmeTix.SystemSet
 			}
 			catch(Exception ee)
 			{
-				RegisterStartupScript("alerm","<script>alert('"+ee.Message.ToString()+"')</script>");
+				RegisterStartupScript("alerm","<script>alert('"+ee.Message.Split('\n')[0]+"')</script>");
 			}
 		}
 		private void Alert_GoURL(string alermStr,string goUrl)
@@ -192,7 +192,7 @@ namespace CalmeTix.SystemSet
 			}
 			catch(Exception ee)
 			{
-				RegisterStartupScript("alerm","<script>alert('"+ee.Message.ToString()+"')</script>");
+				RegisterStartupScript("alerm","<script>alert('"+ee.Message.Split('\n')[0]+"')</script>");
 			}
 		}
 
