@@ -113,7 +113,7 @@ namespace CalmeTix.SystemSet
         }
         private void ShowMechInfo(int IntPage, string sSMech_Code, string sSMech_Name, int iSMech_FathID)
         {
-            string sShortStr = "&SMech_Code=" + Server.UrlEncode(sSMech_Code) + "&SMech_Name=" + Server.UrlEncode(sSMech_Name) + "&SMech_FathID=" + iSMech_FathID.ToString();
+            string sShortStr = "&SMech_Code=" + Server.UrlEncode(sSMech_Code) + "&SMech_Name=" + Server.UrlEncode(sSMech_Name) + (iSMech_FathID != -1 ? "&SMech_FathID=" + iSMech_FathID.ToString() : "");
             string sWhereStr = " Mech_Status!=99 and Mech_FathID!=0";
             if (sSMech_Code.Length > 0)
                 sWhereStr = sWhereStr + " and Mech_Code like '%" + sSMech_Code.Replace("'", "''") + "%'";
