@@ -41,6 +41,7 @@ namespace CalmeTix.SystemSet
 				if(Request["RGroup_ID"] != null && Request["RGroup_ID"].Length > 0)
 				{
 					iRGroup_ID = int.Parse(mySub.GetRightPara(1,"RGroup_ID"));
+					RGroupIDBack.Text = iRGroup_ID.ToString();
 					Btn_Set.Enabled = true;
 				}
 				else
@@ -76,10 +77,8 @@ namespace CalmeTix.SystemSet
 			if(ds.Tables[0].Rows.Count != 0)
 			{
 				Del_IDList.Text = ds.Tables[0].Rows[0]["RGroup_RList"].ToString();
-				// A trailing comma is added and each ID is tested as ",id,", so 1 does not match
-				// 12. With RList "1,12" the test string is "1,12,", so the ID 12 matches ",12,"
-				// but the ID 1 cannot match ",1," because nothing comes before it.
-				sIDlist = ds.Tables[0].Rows[0]["RGroup_RList"].ToString()+",";
+				// Commas are added at both ends and each ID is tested as ",id,", so 1 does not match 12.
+				sIDlist = ","+ds.Tables[0].Rows[0]["RGroup_RList"].ToString()+",";
 			}
 			//绑定父级数据
 			ds = mySub.Page_GetData("Tbl_SysMenu_Info","*","Menu_Order,Menu_No",100,1,0,1," Menu_Menu=0 and Menu_Fath!=0 and Menu_Status!=99");
