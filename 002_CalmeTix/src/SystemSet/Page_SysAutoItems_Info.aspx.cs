@@ -216,7 +216,7 @@ namespace CalmeTix.SystemSet
             sDelIDList = "0" + sDelIDList + "0";
 
             mySub.Sub_SysAll_InfoDel("Tbl_SysAutoItems_Info", "Item_Status=99", "ID in(" + sDelIDList + ")");
-            Alert_GoURL("所选项目删除成功!", "Page_SysAutoItems_List.aspx");
+            Alert_GoURL("所选项目删除成功!", "Page_SysAutoItems_Info.aspx");
         }
         private void Alert_GoURL(String alermStr, String goUrl)
         {
