@@ -817,5 +817,22 @@ namespace ObroLix
             MyCommand.ExecuteNonQuery();
             myConn.CloseConn();
         }
+
+        /// <summary>
+        /// 存储过程,文件夹删除模块(连同其下所有文件夹及文件,只删除该用户的)
+        /// </summary>
+        public void Sub_File_InfoDel(int File_ID, string Empl_Code)
+        {
+            SqlCommand MyCommand = new SqlCommand();
+            MyCommand.CommandText = "Pro_File_InfoDel";
+            MyCommand.CommandType = CommandType.StoredProcedure;
+            MyCommand.Connection = myConn.OpenConn();
+            MyCommand.Parameters.Add("@File_ID", SqlDbType.Int);
+            MyCommand.Parameters["@File_ID"].Value = File_ID;
+            MyCommand.Parameters.Add("@Empl_Code", SqlDbType.VarChar, 50);
+            MyCommand.Parameters["@Empl_Code"].Value = Empl_Code;
+            MyCommand.ExecuteNonQuery();
+            myConn.CloseConn();
+        }
     }
 }

@@ -88,7 +88,7 @@ namespace CalmeTix.FileManage
             }
             else
             {
-                Alert_GoURL("参数传输有误，请返回!", "Page_FileFolder_Manage.aspx");
+                Alert_GoURL("参数传输有误，请返回!", "Page_FileFolder_Add.aspx");
             }
         }
 
@@ -187,7 +187,7 @@ namespace CalmeTix.FileManage
             mySub.Sub_File_InfoManager(Empl_Code.Text.ToString(),
                 int.Parse(MechFathIDBack.Text.ToString()), 0, "0.00M", File_SaveName.Text.ToString(),
                 File_SaveName.Text.ToString(), 0);
-            Alert_GoURL("新增文件夹成功!", "Page_FileFolder_Manage.aspx");
+            Alert_GoURL("新增文件夹成功!", "Page_FileFolder_Add.aspx");
         }
 
         protected void Btn_Edit_Click(object sender, System.EventArgs e)
@@ -195,7 +195,7 @@ namespace CalmeTix.FileManage
             mySub.Sub_File_InfoManager(Empl_Code.Text.ToString(),
                 int.Parse(MechFathIDBack.Text.ToString()), 0, "0.00M", File_SaveName.Text.ToString(),
                 File_SaveName.Text.ToString(), int.Parse(MechIDBack.Text.ToString()));
-            Alert_GoURL("文件夹信息修改!", "Page_FileFolder_Manage.aspx");
+            Alert_GoURL("文件夹信息修改!", "Page_FileFolder_Add.aspx");
         }
 
         protected void Btn_Del_Click(object sender, System.EventArgs e)
@@ -205,12 +205,12 @@ namespace CalmeTix.FileManage
 
         protected void Btn_Cancel_Click(object sender, System.EventArgs e)
         {
-            Response.Redirect("Page_FileFolder_Manage.aspx");
+            Response.Redirect("Page_FileFolder_Add.aspx");
         }
 
         protected void TreeView2_NodeSelected(object sender, ComponentArt.Web.UI.TreeViewNodeEventArgs e)
         {
-            Response.Redirect("Page_FileFolder_Manage.aspx?Mech_ID=" + e.Node.Value.ToString());
+            Response.Redirect("Page_FileFolder_Add.aspx?Mech_ID=" + e.Node.Value.ToString());
         }
 
         protected void TreeView1_NodeSelected(object sender, ComponentArt.Web.UI.TreeViewNodeEventArgs e)

@@ -42,11 +42,10 @@ namespace CalmeTix.FileManage
 
             Btn_Add.Attributes.Add("OnClick", "return checkform()");
 
-            //缺省选中原文件夹
-            RadioButton1.Checked = true;
-
             if (!IsPostBack)
             {
+                //首次打开时缺省选中移动
+                RadioButton1.Checked = true;
                 
                 string username = User.Identity.Name.ToString();
                 string[] theName = username.Split('_');
