@@ -86,6 +86,20 @@ namespace CalmeTix.Tests
         }
 
         [Fact]
+        public void TheListTurnsToItsNextPageWithinTheCategoryItShowsByName()
+        {
+            for (int i = 0; i < 11; i++)
+                new ObroLix.SubInfo().Sub_SysAutoItems_InfoManager(Site.NewCode("类N"), 1, 0);
+            site.Get("/SystemSet/Page_SysAutoItems_Info.aspx");
+            site.Get(System.Net.WebUtility.HtmlDecode(Regex.Match(site.Html, "<a href='([^']*)'>下一页</a>").Groups[1].Value));
+            Assert.Contains("第2页", site.Html);
+            Assert.Contains("type='checkbox'", Rows());
+
+            site.Get("/SystemSet/Page_SysAutoItems_Info.aspx?page=1&SMech_FathID=1");
+            Assert.Equal(Root, site.Fields()["SMech_FathName"]);
+        }
+
+        [Fact]
         public void SearchByNameAndWithinACategoryThenDeleteCheckedBackOnTheList()
         {
             string a = Site.NewCode("类S"), b = Site.NewCode("类T"), c = Site.NewCode("类U");

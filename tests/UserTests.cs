@@ -61,6 +61,23 @@ namespace CalmeTix.Tests
             Add(code, "另一个");
             Assert.Contains("用户编码已存在，请换一个编码", site.Alerts);
             Assert.DoesNotContain("另一个", site.Get("/SystemSet/Page_SystemUser_List.aspx?page=1&SEmpl_Code=" + code));
+
+            string other = Site.NewCode("UA");
+            Add(other, "用户" + other);
+            site.Get("/SystemSet/Page_SystemUser_Add.aspx?Mech_ID=" + Id(other));
+            site.Click("Btn_Edit", "Empl_Code", code);
+            Assert.Contains("用户编码已存在，请换一个编码", site.Alerts);
+        }
+
+        [Fact]
+        public void TheWholeListTurnsToItsNextPage()
+        {
+            for (int i = 0; i < 11; i++)
+                new ObroLix.SubInfo().Sub_SysUser_InfoManager(Site.NewCode("UN"), "pw", "翻页", "", 1, 1, 0);
+            site.Get("/SystemSet/Page_SystemUser_List.aspx");
+            site.Get(System.Net.WebUtility.HtmlDecode(Regex.Match(site.Html, "<a href='([^']*)'>下一页</a>").Groups[1].Value));
+            Assert.Contains("第2页", site.Html);
+            Assert.Contains("type='checkbox'", site.Html);
         }
 
         [Fact]

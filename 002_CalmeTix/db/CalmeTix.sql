@@ -322,7 +322,7 @@ $$;
 -- Users
 ------------------------------------------------------------------------------
 
--- Opera_ID 0 inserts: refuses a code that a live user has, adds the new ID
+-- Refuses a code that another live user has. Opera_ID 0 inserts, adds the new ID
 -- to its group's RGroup_EmplIDList and creates its root folder. Else updates
 -- that row, leaving the password alone, and moves the ID between the groups.
 create function Pro_SysUser_InfoManager(Empl_Code varchar, Empl_PassWord varchar, Empl_Name varchar,
@@ -334,10 +334,12 @@ declare
     user_id   int := Opera_ID;
     old_group int;
 begin
+    if exists (select 1 from Tbl_SysUser_Info t
+                where t.Empl_Code = Empl_Code and t.Empl_Status <> 99 and t.ID <> Opera_ID) then
+        raise exception '用户编码已存在，请换一个编码';
+    end if;
+
     if Opera_ID = 0 then
-        if exists (select 1 from Tbl_SysUser_Info t where t.Empl_Code = Empl_Code and t.Empl_Status <> 99) then
-            raise exception '用户编码已存在，请换一个编码';
-        end if;
         insert into Tbl_SysUser_Info (Empl_Code, Empl_PassWord, Empl_Name, Empl_Position,
                                       Empl_MethID, Empl_RGroupID)
         values (Empl_Code, Empl_PassWord, Empl_Name, Empl_Position, Empl_MethID, Empl_RGroupID)

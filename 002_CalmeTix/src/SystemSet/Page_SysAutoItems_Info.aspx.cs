@@ -56,7 +56,7 @@ namespace CalmeTix.SystemSet
                     {
                         iSMech_FathID = Int32.Parse(mySub.GetRightPara(1, "SMech_FathID"));
                         SMechFathIDBack.Text = iSMech_FathID.ToString();
-                        SMech_FathName.Text = mySub.Sub_Mech_GetNameByID(iSMech_FathID);
+                        SMech_FathName.Text = mySub.Sub_AutoItems_GetNameByID(iSMech_FathID);
                     }
                 }
 
@@ -66,7 +66,7 @@ namespace CalmeTix.SystemSet
 
         private void ShowMechInfo(Int32 IntPage, string sSItems_Name, Int32 iSMech_FathID)
         {
-            string NowUrl = "&SItems_Name=" + Server.UrlEncode(sSItems_Name) + "&SMech_FathID=" + iSMech_FathID.ToString();
+            string NowUrl = "&SItems_Name=" + Server.UrlEncode(sSItems_Name) + (iSMech_FathID != -1 ? "&SMech_FathID=" + iSMech_FathID.ToString() : "");
 
             string strWhere = " Item_Status!=99 and Item_FathID!=0";
             if (sSItems_Name.Length > 0) strWhere = strWhere + " and Item_Name like '%" + sSItems_Name.Replace("'", "''") + "%'";

@@ -143,7 +143,7 @@ namespace CalmeTix.SystemSet
 
             #region 传递给自己的当前页面参数           
             string strpara;   //创建一个字符传递参数时候使用
-            strpara = "&SEmpl_Code=" + Server.UrlEncode(sSEmpl_Code).Replace("'", "%27") + "&SEmpl_Name=" + Server.UrlEncode(sSEmpl_Name).Replace("'", "%27") + "&SMech_FathID=" + iSMech_FathID.ToString() + "&RGroup_ID=" + iRGroup_ID.ToString();
+            strpara = "&SEmpl_Code=" + Server.UrlEncode(sSEmpl_Code).Replace("'", "%27") + "&SEmpl_Name=" + Server.UrlEncode(sSEmpl_Name).Replace("'", "%27") + (iSMech_FathID != -1 ? "&SMech_FathID=" + iSMech_FathID.ToString() : "") + (iRGroup_ID != -1 ? "&RGroup_ID=" + iRGroup_ID.ToString() : "");
 
             //构建查询条件
             string sWhere = " Empl_Status!=99";      //传递给sql语句的sWhere
