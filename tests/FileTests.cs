@@ -6,7 +6,7 @@ using Xunit;
 
 namespace CalmeTix.Tests
 {
-    /// <summary>Issue 10: the file store (FileManage pages) as admin, and a second user's view of the shared folders.</summary>
+    /// <summary>The file store (FileManage pages) as admin, and a second user's view of the shared folders.</summary>
     public class FileTests
     {
         private const string Dir = "/FileManage/";
