@@ -221,5 +221,13 @@ namespace CalmeTix.Tests
             List(site, copy);
             Assert.NotNull(Row(site, inner));
         }
+
+        [Fact]
+        public void MoveWithNoFileListOpensWithOkDisabled()
+        {
+            Site site = Site.LogIn();
+            site.Get(Dir + "Page_File_Move.aspx");
+            Assert.Matches("<input[^>]*name=\"Btn_Add\"[^>]*disabled", site.Html);
+        }
     }
 }

@@ -67,13 +67,13 @@ namespace CalmeTix.FileManage
                   ShowFileInfo(dir);
                   File_ListString.Text = strdir;
                   FathIDBack.Text = iFath_ID.ToString();
+                  //添加函数
+                  buildTree();
                 }
                 else 
                 {
                     this.Btn_Add.Enabled = false;
                 }
-                //添加函数
-                buildTree();
 
             }
         }
