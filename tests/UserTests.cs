@@ -8,12 +8,12 @@ namespace CalmeTix.Tests
     {
         private readonly Site site = Site.LogIn();
 
-        /// <summary>Adds a user in the root organisation and the first group of the list.</summary>
-        private void Add(string code, string name)
+        /// <summary>Adds a user in the root organisation and the group (the first of the list by default).</summary>
+        private void Add(string code, string name, string group = null)
         {
             site.Get("/SystemSet/Page_SystemUser_Add.aspx");
             site.Select("TreeView1", "[001]");
-            site.Click("Btn_Search", "Empl_Code", code, "Empl_Name", name, "Empl_Position", "职员");
+            site.Click("Btn_Search", "Empl_Code", code, "Empl_Name", name, "Empl_Position", "职员", "RGroup_ID", group ?? site.Fields()["RGroup_ID"]);
         }
 
         private string Id(string code)
@@ -124,6 +124,29 @@ namespace CalmeTix.Tests
             site.FollowScript();
             Assert.EndsWith("/Page_SystemUser_List.aspx", site.Url.AbsolutePath);
             Assert.Equal("", Id(tag));
+        }
+
+        [Fact]
+        public void DeletedUsersLeaveTheirGroupsMemberList()
+        {
+            string tag = Site.NewCode("UG");
+            site.Get("/SystemSet/Page_RightsGroup_Add.aspx");
+            site.Click("Btn_Add", "RGroup_Name", "组" + tag);
+            site.Get("/SystemSet/Page_RightsGroup_Set.aspx");
+            string group = Regex.Match(site.Html, "<option value=\"(\\d+)\">组" + tag + "</option>").Groups[1].Value;
+            Add(tag + "a", "甲" + tag, group);
+            Add(tag + "b", "乙" + tag, group);
+            string idA = Id(tag + "a"), idB = Id(tag + "b");
+
+            site.Get("/SystemSet/Page_SystemUser_List.aspx");
+            site.Click("Btn_Del", "Del_IDList", "," + idA + ",");
+            site.Get("/SystemSet/Page_RightsGroup_List.aspx");
+            Assert.Matches("组" + tag + "</a></div></td><td[^>]*><div align='left'>&nbsp;乙" + tag + ",<", site.Html);
+
+            site.Get("/SystemSet/Page_SystemUser_List.aspx");
+            site.Click("Btn_Del", "Del_IDList", "," + idB + ",");
+            site.Get("/SystemSet/Page_RightsGroup_List.aspx");
+            Assert.Contains("组" + tag + "</a></div></td><td height='30' class='tbl_1line_b'><div align='left'>&nbsp;暂无分配用户<", site.Html);
         }
     }
 }

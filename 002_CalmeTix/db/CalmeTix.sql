@@ -369,15 +369,26 @@ begin
        and position(',' || user_id || ',' in g.RGroup_EmplIDList) = 0;
 end $$;
 
--- Marks the user deleted and takes its ID out of the groups' lists.
+-- Whenever a user is marked deleted (Empl_Status 99), by whatever statement,
+-- its ID leaves the groups' lists.
+create function Tri_SysUser_Deleted()
+returns trigger language plpgsql as $$
+begin
+    update Tbl_RightGroup_Info g
+       set RGroup_EmplIDList = replace(g.RGroup_EmplIDList, ',' || new.ID || ',', ',')
+     where position(',' || new.ID || ',' in g.RGroup_EmplIDList) > 0;
+    return null;
+end $$;
+
+create trigger Tri_SysUser_Deleted after update of Empl_Status on Tbl_SysUser_Info
+for each row when (new.Empl_Status = 99) execute function Tri_SysUser_Deleted();
+
+-- Marks the user deleted; the trigger above takes its ID out of the groups' lists.
 create function Pro_SysUser_InfoDel(Empl_ID int)
 returns void language plpgsql as $$
 #variable_conflict use_variable
 begin
     update Tbl_SysUser_Info t set Empl_Status = 99 where t.ID = Empl_ID;
-    update Tbl_RightGroup_Info g
-       set RGroup_EmplIDList = replace(g.RGroup_EmplIDList, ',' || Empl_ID || ',', ',')
-     where position(',' || Empl_ID || ',' in g.RGroup_EmplIDList) > 0;
 end $$;
 
 create function Pro_SysUser_EditPassWork(Empl_Code varchar, Empl_PassWord varchar)
