@@ -56,8 +56,14 @@ namespace ObroLix
             MyCommand.Parameters.Add("@strWhere", SqlDbType.VarChar, 1500);
             MyCommand.Parameters["@strWhere"].Value = Where_Str;
             myAdapter.SelectCommand.Connection = myConn.OpenConn();
-            myAdapter.Fill(ds);
-            myConn.CloseConn();
+            try
+            {
+                myAdapter.Fill(ds);
+            }
+            finally
+            {
+                myConn.CloseConn();
+            }
             return ds;
         }
 
@@ -82,8 +88,14 @@ namespace ObroLix
             para_reason.Direction = ParameterDirection.Output;
             cmd_login.Parameters.Add(para_reason);
             myConn.OpenConn();
-            cmd_login.ExecuteNonQuery();
-            myConn.CloseConn();
+            try
+            {
+                cmd_login.ExecuteNonQuery();
+            }
+            finally
+            {
+                myConn.CloseConn();
+            }
             string login_role = para_role.Value.ToString();
             string login_reason;
 
@@ -141,11 +153,16 @@ namespace ObroLix
 
         /// <summary>
         /// 通用更新语句,按条件设置字段(用于删除标记)
+        /// 条件中的值写作@Value0、@Value1…,由Where_Values依次以参数传入
         /// </summary>
-        public void Sub_SysAll_InfoDel(string Tbl_Name, string Set_Str, string Where_Str)
+        public void Sub_SysAll_InfoDel(string Tbl_Name, string Set_Str, string Where_Str, params object[] Where_Values)
         {
             SqlCommand MyCommand = new SqlCommand();
             MyCommand.CommandText = "Update " + Tbl_Name.ToString() + " set " + Set_Str.ToString() + " where " + Where_Str.ToString();
+            for (int i = 0; i < Where_Values.Length; i++)
+            {
+                MyCommand.Parameters.AddWithValue("@Value" + i.ToString(), Where_Values[i]);
+            }
             MyCommand.Connection = myConn.OpenConn();
             MyCommand.ExecuteNonQuery();
             myConn.CloseConn();
@@ -214,8 +231,14 @@ namespace ObroLix
             MyCommand.Parameters.Add("@Opera_ID", SqlDbType.Int);
             MyCommand.Parameters["@Opera_ID"].Value = Opera_ID;
             myAdapter.SelectCommand.Connection = myConn.OpenConn();
-            myAdapter.Fill(ds);
-            myConn.CloseConn();
+            try
+            {
+                myAdapter.Fill(ds);
+            }
+            finally
+            {
+                myConn.CloseConn();
+            }
             return ds;
         }
 

@@ -198,6 +198,14 @@ language sql stable as $$
     select t.ID from t where t.ID <> FileID
 $$;
 
+-- The IDs of a list such as 0,5,6,0 (Sub_SysAll_InfoDel's where-strings take
+-- the list as a parameter); entries that are not numbers are skipped.
+create function dbo.f_getIDList(IDList varchar) returns table (ID int)
+language sql immutable as $$
+    select trim(x)::int from unnest(string_to_array(IDList, ',')) as x
+     where trim(x) ~ '^[0-9]+$'
+$$;
+
 ------------------------------------------------------------------------------
 -- Paging and log-in
 ------------------------------------------------------------------------------

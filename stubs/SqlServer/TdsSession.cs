@@ -177,7 +177,8 @@ public sealed partial class TdsSession(TcpClient client, string pgHost, int pgPo
         }
     }
 
-    /// <summary>RPC: each procedure call (one, unless batched with 0xFF) becomes a call of the PostgreSQL function.</summary>
+    /// <summary>RPC: each procedure call (one, unless batched with 0xFF) becomes a call of the PostgreSQL function;
+    /// sp_executesql runs its statement.</summary>
     async Task RpcAsync(byte[] p, TdsWriter reply)
     {
         var rd = new TdsReader(p);
@@ -200,7 +201,31 @@ public sealed partial class TdsSession(TcpClient client, string pgHost, int pgPo
             }
             bool more = !rd.End;
             if (more) rd.Byte();
-            await CallAsync(proc, ps, reply, more);
+            await (proc is "sp_id_10" or "sp_executesql" ? ExecuteSqlAsync(ps, reply, more) : CallAsync(proc, ps, reply, more));
+        }
+    }
+
+    /// <summary>sp_executesql (procedure 10), which SqlClient sends for a text command with parameters: the
+    /// statement runs with each declared @name as $1, $2..., in the order the values follow it.</summary>
+    async Task ExecuteSqlAsync(List<Param> ps, TdsWriter reply, bool more)
+    {
+        var values = ps.Skip(2).ToList();
+        string sql = ParamName().Replace((string)ps[0].Value!, m =>
+            values.FindIndex(x => string.Equals(x.Name, m.Value, StringComparison.OrdinalIgnoreCase)) is var i and >= 0 ? $"${i + 1}" : m.Value);
+        if (Trace) Console.WriteLine($"[{spid}] sp_executesql: {sql} ({string.Join(", ", values)})");
+        try
+        {
+            await using var cmd = new NpgsqlCommand(sql, pg);
+            foreach (Param x in values) cmd.Parameters.Add(new NpgsqlParameter { Value = x.Value ?? DBNull.Value, NpgsqlDbType = PgType(x.Kind) });
+            int affected = await cmd.ExecuteNonQueryAsync();
+            reply.Done(TdsWriter.TokDoneInProc, (ushort)(TdsWriter.DoneCount | TdsWriter.DoneMore), Math.Max(affected, 0));
+            reply.ReturnStatus(0);
+            reply.Done(TdsWriter.TokDoneProc, more ? TdsWriter.DoneMore : TdsWriter.DoneFinal, 0);
+        }
+        catch (Exception e)
+        {
+            reply.Error(50000, 1, Severity, Message(e), "sp_executesql");
+            reply.Done(TdsWriter.TokDoneProc, (ushort)(TdsWriter.DoneError | (more ? TdsWriter.DoneMore : 0)), 0);
         }
     }
 
@@ -362,6 +387,9 @@ public sealed partial class TdsSession(TcpClient client, string pgHost, int pgPo
 
     [GeneratedRegex("^[A-Za-z_][A-Za-z0-9_$]*$")]
     private static partial Regex IdentifierPattern();
+
+    [GeneratedRegex("@[A-Za-z_][A-Za-z0-9_]*")]
+    private static partial Regex ParamName();
 
     /// <summary>16, or 20 when the PostgreSQL connection broke: the client then drops this connection from its pool.</summary>
     byte Severity => pg is { State: ConnectionState.Open } ? (byte)16 : (byte)20;

@@ -308,7 +308,7 @@ namespace CalmeTix.FileManage
 			s_ID=s_ID.Replace(",,",",");
 			s_ID="0" + s_ID + "0";
 			
-			mySub.Sub_SysAll_InfoDel("Tbl_File_Info","File_Status=99","Empl_Code='" + sEmpl_Code + "' and ID in(" + s_ID + ")");
+			mySub.Sub_SysAll_InfoDel("Tbl_File_Info","File_Status=99","Empl_Code=@Value0 and ID in(select ID from dbo.f_getIDList(@Value1))", sEmpl_Code, s_ID);
 			Alert_GoURL("所选项目删除成功!","Page_File_List.aspx?Fath_ID=" + FathIDBack.Text.ToString());
 		}
 
@@ -345,7 +345,7 @@ namespace CalmeTix.FileManage
 			s_ID=s_ID.Replace(",,",",");
 			s_ID="0" + s_ID + "0";
 			
-			mySub.Sub_SysAll_InfoDel("Tbl_File_Info","File_Status=1","Empl_Code='" + sEmpl_Code + "' and File_Type=0 and ID in(" + s_ID + ")");
+			mySub.Sub_SysAll_InfoDel("Tbl_File_Info","File_Status=1","Empl_Code=@Value0 and File_Type=0 and ID in(select ID from dbo.f_getIDList(@Value1))", sEmpl_Code, s_ID);
 			Alert_GoURL("所选项目共享成功!","Page_File_List.aspx?Fath_ID=" + FathIDBack.Text.ToString());
 		}
 
@@ -357,7 +357,7 @@ namespace CalmeTix.FileManage
 			s_ID=s_ID.Replace(",,",",");
 			s_ID="0" + s_ID + "0";
 			
-			mySub.Sub_SysAll_InfoDel("Tbl_File_Info","File_Status=0","Empl_Code='" + sEmpl_Code + "' and File_Type=0 and ID in(" + s_ID + ")");
+			mySub.Sub_SysAll_InfoDel("Tbl_File_Info","File_Status=0","Empl_Code=@Value0 and File_Type=0 and ID in(select ID from dbo.f_getIDList(@Value1))", sEmpl_Code, s_ID);
 			Alert_GoURL("所选项目去共享成功!","Page_File_List.aspx?Fath_ID=" + FathIDBack.Text.ToString());
 
 		}

@@ -229,7 +229,7 @@ namespace CalmeTix.SystemSet
             IDList = sbID.ToString();
             IDList = IDList.Replace(",,", ",");
             IDList = "0" + IDList + "0";
-            mySub.Sub_SysAll_InfoDel("Tbl_Mech_Info", "Mech_Status=99", "ID in(" + IDList + ")");
+            mySub.Sub_SysAll_InfoDel("Tbl_Mech_Info", "Mech_Status=99", "ID in(select ID from dbo.f_getIDList(@Value0))", IDList);
             Alert_GoURL("所选项目删除成功!", "Page_Mechanism_List.aspx");
         }
         private void Alert_GoURL(string alermStr, string goUrl)

@@ -144,7 +144,7 @@ namespace CalmeTix.SystemSet
             IDList = sbID.ToString();
             IDList = IDList.Replace(",,", ",");
             IDList = "0" + IDList + "0";
-            mySub.Sub_SysAll_InfoDel("Tbl_RightGroup_Info", "RGroup_Status=99", "ID in(" + IDList + ")");
+            mySub.Sub_SysAll_InfoDel("Tbl_RightGroup_Info", "RGroup_Status=99", "ID in(select ID from dbo.f_getIDList(@Value0))", IDList);
             Alert_GoURL("所选项目删除成功!", "Page_RightsGroup_List.aspx");
         }
         private void Alert_GoURL(string alermStr, string goUrl)

@@ -243,7 +243,7 @@ namespace CalmeTix.SystemSet
 			int.TryParse(ItemIDBack.Text.ToString(), out iItemID);
 			// This is a soft delete: it sets Item_Status to 99, and children keep their
 			// Item_FathID.
-			mySub.Sub_SysAll_InfoDel("Tbl_SysAutoItems_Info","Item_Status=99","ID="+iItemID.ToString());
+			mySub.Sub_SysAll_InfoDel("Tbl_SysAutoItems_Info","Item_Status=99","ID=@Value0",iItemID);
 			Alert_GoURL("删除系统动态项目信息成功!","Page_SysAutoItems_Add.aspx");
 		}
 

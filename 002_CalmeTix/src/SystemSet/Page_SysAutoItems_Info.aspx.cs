@@ -215,7 +215,7 @@ namespace CalmeTix.SystemSet
             sDelIDList = sDelIDList.Replace(",,", ",");
             sDelIDList = "0" + sDelIDList + "0";
 
-            mySub.Sub_SysAll_InfoDel("Tbl_SysAutoItems_Info", "Item_Status=99", "ID in(" + sDelIDList + ")");
+            mySub.Sub_SysAll_InfoDel("Tbl_SysAutoItems_Info", "Item_Status=99", "ID in(select ID from dbo.f_getIDList(@Value0))", sDelIDList);
             Alert_GoURL("所选项目删除成功!", "Page_SysAutoItems_Info.aspx");
         }
         private void Alert_GoURL(String alermStr, String goUrl)

@@ -332,7 +332,7 @@ namespace CalmeTix.SystemSet
             IDs = "0" + IDs + "0";            //0,ID1,ID2,ID3,0,
 
             //调用删除函数
-            mySub.Sub_SysAll_InfoDel("Tbl_SysUser_Info", "Empl_Status=99", "ID in(" + IDs + ")");//机构树删除
+            mySub.Sub_SysAll_InfoDel("Tbl_SysUser_Info", "Empl_Status=99", "ID in(select ID from dbo.f_getIDList(@Value0))", IDs);//机构树删除
             //跳到成功页面
             Alert_GoURL("所选项目删除成功!", "Page_SystemUser_List.aspx");
         }
