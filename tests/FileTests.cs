@@ -1,4 +1,5 @@
 using System;
+using System.Net;
 using System.Net.Http;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -117,10 +118,12 @@ namespace CalmeTix.Tests
         {
             Site site = Site.LogIn();
             int folder = AddFolder(site, Name());
-            string file = Site.NewCode("up") + ".txt";
+            string file = "<u>" + Site.NewCode("up") + ".txt", shown = WebUtility.HtmlEncode(file);
             Upload(site, folder, file, "hello world");
             List(site, folder);
-            Assert.Contains("11字节", Row(site, file));
+            Assert.Contains("11字节", Row(site, shown));
+            site.Get("Page_File_Move.aspx?File_List=," + IdIn(Row(site, shown)) + ",");
+            Assert.Contains("&nbsp;" + shown + "<", site.Html);
         }
 
         [Fact]
@@ -162,7 +165,7 @@ namespace CalmeTix.Tests
         public void OtherUserSeesOnlySharedFoldersAndTheirFiles()
         {
             Site admin = Site.LogIn();
-            string shared = Name(), hidden = Name(), file = Site.NewCode("sh") + ".txt";
+            string shared = Name(), hidden = Name(), file = "<s>" + Site.NewCode("sh") + ".txt";
             int idS = AddFolder(admin, shared);
             AddFolder(admin, hidden);
             Upload(admin, idS, file, "x");
@@ -183,7 +186,17 @@ namespace CalmeTix.Tests
             Assert.NotNull(Row(other, shared));
             Assert.Null(Row(other, hidden));
             other.Get("Page_FileShara_List.aspx?Empl_Code=admin&Fath_ID=" + idS);
-            Assert.NotNull(Row(other, file));
+            Assert.NotNull(Row(other, WebUtility.HtmlEncode(file)));
+
+            // admin's folder neither opens nor changes on the other user's folder page
+            other.Get("Page_FileFolder_Add.aspx?Mech_ID=" + idS);
+            Assert.Equal(new[] { "参数传输有误，请返回!" }, other.Alerts);
+            other.FollowScript();
+            other.Select("TreeView2", code);
+            other.Click("Btn_Edit", "MechIDBack", idS.ToString(), "File_SaveName", "改" + shared);
+            List(admin, 0);
+            Assert.NotNull(Row(admin, shared));
+            Assert.DoesNotContain("改" + shared, admin.Html);
         }
 
         [Fact]
@@ -228,6 +241,21 @@ namespace CalmeTix.Tests
             Site site = Site.LogIn();
             site.Get(Dir + "Page_File_Move.aspx");
             Assert.Matches("<input[^>]*name=\"Btn_Add\"[^>]*disabled", site.Html);
+            site.Get(Dir + "Page_File_Move.aspx?File_List=,");
+            Assert.Matches("<input[^>]*name=\"Btn_Add\"[^>]*disabled", site.Html);
+        }
+
+        [Fact]
+        public void UploadWithNoRootFolderSendsTheUserToTheMainPage()
+        {
+            string code = Site.NewCode("nr");
+            ObroLix.SubInfo sub = new ObroLix.SubInfo();
+            sub.Sub_SysUser_InfoManager(code, "pw", code, "", 1, 1, 0);
+            sub.Sub_SysAll_InfoDel("Tbl_File_Info", "File_Status=99", "Empl_Code=@Value0", code);
+            Site site = Site.LogIn(code, "pw");
+            site.Get(Dir + "Page_File_Add.aspx");
+            Assert.Equal(new[] { "您暂无文件管理功能" }, site.Alerts);
+            Assert.Contains("window.location.href=\"/Main.aspx\"", site.Html);
         }
     }
 }

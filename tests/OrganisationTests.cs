@@ -94,13 +94,13 @@ namespace CalmeTix.Tests
         {
             string a = Site.NewCode("MA"), b = Site.NewCode("MB"), c = Site.NewCode("MC");
             Add(a, "机构" + a);
-            Add(b, "机构" + b, "[" + a + "]");
+            Add(b, "R&D" + b, "[" + a + "]");
             Add(c, "机构" + c, "[" + b + "]");
             site.Get("/SystemSet/Page_Mechanism_Add.aspx");
             site.Select("TreeView2", "[" + b + "]");
             site.Click("Btn_Del");
             Assert.Contains("/SystemSet/Page_Mechanism_Del.aspx", site.Url.AbsolutePath);
-            Assert.Contains("机构" + b, site.Html);
+            Assert.Contains("&nbsp;R&amp;D" + b + "<", site.Html);
             site.Click("Btn_Del", "Son_MechType", sonMechType);
             Assert.Contains("机构信息删除成功!", site.Alerts);
 
@@ -120,11 +120,17 @@ namespace CalmeTix.Tests
             Add(b, "乙" + b, "[" + a + "]");
             Add(c, "丙" + c);
             string idList = "," + Id(b) + ",," + Id(c) + ",";
+            // an organisation under a second root
+            string d = Site.NewCode("MD");
+            new ObroLix.SubInfo().Sub_Mech_InfoManager("R" + d, "另一根" + d, "", "", "", "", 0, "", 0);
+            Add(d, "丁" + d, "[R" + d + "]");
 
             site.Get("/SystemSet/Page_Mechanism_List.aspx");
             site.Click("Btn_Search", "SMech_Code", b);
             Assert.True(Listed("乙" + b));
             Assert.False(Listed("甲" + a));
+            site.Click("Btn_Search", "SMech_Code", d);
+            Assert.True(Listed("丁" + d));
 
             site.Click("Btn_Search", "SMech_Code", "", "SMech_Name", "丙" + c);
             Assert.True(Listed("丙" + c));

@@ -133,6 +133,8 @@ namespace CalmeTix.Tests
             user.Get("/SystemSet/Page_SysMenu_Add.aspx");
             Assert.Equal(new[] { "您暂无权限访问该功能，请与管理员联系!" }, user.Alerts);
             Assert.Contains("window.location.href=\"/Main.aspx\"", user.Html);
+            user.Get("/SystemSet/Page_SysAutoItems_Info.aspx");
+            Assert.Equal(new[] { "您暂无权限访问该功能，请与管理员联系!" }, user.Alerts);
 
             Grant(id, "3");
             user.Get("/SystemSet/Page_SysMenu_Add.aspx");

@@ -35,7 +35,8 @@ namespace CalmeTix.Tests
         {
             string code = Site.NewCode("UA");
             Add(code, "用户" + code);
-            Assert.Contains("新增系统操作人员信息成功!", site.Alerts);
+            string first = Regex.Match(site.Alerts[0], "^新增系统操作人员信息成功!初始密码为：(\\w{6})$").Groups[1].Value;
+            Assert.EndsWith("/Default.aspx", Site.LogIn(code, first).Url.AbsolutePath);
 
             string pass = Reset(code);
             Assert.Equal(6, pass.Length);

@@ -588,7 +588,7 @@ end $$;
 -- Files
 ------------------------------------------------------------------------------
 
--- Opera_ID 0 inserts (status 0, private), else updates that row.
+-- Opera_ID 0 inserts (status 0, private), else updates that row if it is Empl_Code's.
 create function Pro_File_InfoManager(Empl_Code varchar, Fath_ID int, File_Type int, File_Size varchar,
                                      File_SaveName varchar, File_RealName varchar, Opera_ID int)
 returns void language plpgsql as $$
@@ -601,7 +601,7 @@ begin
         update Tbl_File_Info t
            set Fath_ID = Fath_ID, File_Type = File_Type, File_Size = File_Size,
                File_SaveName = File_SaveName, File_RealName = File_RealName
-         where t.ID = Opera_ID;
+         where t.ID = Opera_ID and t.Empl_Code = Empl_Code;
     end if;
 end $$;
 

@@ -36,7 +36,7 @@ namespace CalmeTix
                     " Empl_Code='" + sEmpl_Code.Replace("'", "''") + "'");
                 if (user_DataSet.Tables[0].Rows.Count != 0)
                 {
-                    Lab_DeptShow.Text = mySub.Sub_Mech_GetNameByID(Int32.Parse(user_DataSet.Tables[0].Rows[0]["Empl_MethID"].ToString()));
+                    Lab_DeptShow.Text = Server.HtmlEncode(mySub.Sub_Mech_GetNameByID(Int32.Parse(user_DataSet.Tables[0].Rows[0]["Empl_MethID"].ToString())));
                     Lab_UserShow.Text = mySub.Sub_Manager_GetNameByCode(user_DataSet.Tables[0].Rows[0]["Empl_Code"].ToString());
                 }
             }

@@ -27,12 +27,12 @@ namespace CalmeTix.FileManage
             Btn_Del.Attributes.Add("OnClick", "return winconfirm()");
             string username;
             string[] myArr_Field1;
+            username = User.Identity.Name.ToString();
+            myArr_Field1 = username.Split('_');
+            sEmpl_Code = myArr_Field1[0].ToString();
+            Empl_Code.Text = sEmpl_Code.ToString();
             if (!this.Page.IsPostBack)
             {
-                username = User.Identity.Name.ToString();
-                myArr_Field1 = username.Split('_');
-                sEmpl_Code = myArr_Field1[0].ToString();
-                Empl_Code.Text = sEmpl_Code.ToString();
                 #region 左侧树目录
                 BuildTree();
                 BuildTree2();
@@ -68,7 +68,7 @@ namespace CalmeTix.FileManage
         {
             DataSet myDataSet = new DataSet();
             DataSet myDes = new DataSet();
-            myDataSet = mySub.Page_GetData("Tbl_File_Info", "*", "ID", 1, 1, 0, 1, " ID=" + Mech_ID.ToString());
+            myDataSet = mySub.Page_GetData("Tbl_File_Info", "*", "ID", 1, 1, 0, 1, " ID=" + Mech_ID.ToString() + " and Empl_Code='" + sEmpl_Code.Replace("'", "''") + "'");
             if (myDataSet.Tables[0].Rows.Count != 0)
             {
                 File_SaveName.Text = myDataSet.Tables[0].Rows[0]["File_SaveName"].ToString();
@@ -192,6 +192,10 @@ namespace CalmeTix.FileManage
 
         protected void Btn_Edit_Click(object sender, System.EventArgs e)
         {
+            if (EditOK.Text.ToString() == "1")
+            {
+                Alert_GoURL("上级文件夹不能是本文件夹或其下级文件夹！", "Page_FileFolder_Add.aspx");
+            }
             mySub.Sub_File_InfoManager(Empl_Code.Text.ToString(),
                 int.Parse(MechFathIDBack.Text.ToString()), 0, "0.00M", File_SaveName.Text.ToString(),
                 File_SaveName.Text.ToString(), int.Parse(MechIDBack.Text.ToString()));

@@ -107,7 +107,7 @@ namespace CalmeTix.FileManage
 			{
 				for(int m=0;m<tds.Tables[0].Rows.Count;m++)
 				{
-					sFile_PathStr=sFile_PathStr+"\\"+tds.Tables[0].Rows[m]["File_SaveName"].ToString();
+					sFile_PathStr=sFile_PathStr+"\\"+Server.HtmlEncode(tds.Tables[0].Rows[m]["File_SaveName"].ToString());
 				}
 			}
 			else
@@ -170,14 +170,14 @@ namespace CalmeTix.FileManage
 					{
 						//文件夹
 						showFType="<a href='Page_FileShara_List.aspx?Empl_Code="+sUrlCode+"&Fath_ID="+iUser_ID.ToString()+"' title='点击进入该文件夹'><img src='../Images/FileFlode.png' border='0'></a>";
-						showUserName="<a href='Page_FileShara_List.aspx?Empl_Code="+sUrlCode+"&Fath_ID="+iUser_ID.ToString()+"' title='点击进入该文件夹'>"+tds.Tables[0].Rows[i]["File_RealName"].ToString()+"</a>";
+						showUserName="<a href='Page_FileShara_List.aspx?Empl_Code="+sUrlCode+"&Fath_ID="+iUser_ID.ToString()+"' title='点击进入该文件夹'>"+Server.HtmlEncode(tds.Tables[0].Rows[i]["File_RealName"].ToString())+"</a>";
 						showSiz="&nbsp;";
 					}
 					else
 					{
 						//文件
 						showFType="<img src='../Images/File.png' border='0'>";
-						showUserName=tds.Tables[0].Rows[i]["File_RealName"].ToString();
+						showUserName=Server.HtmlEncode(tds.Tables[0].Rows[i]["File_RealName"].ToString());
 						iSize=int.Parse(tds.Tables[0].Rows[i]["File_Size"].ToString());
 						if(iSize<1024)
 						{

@@ -52,7 +52,7 @@ namespace CalmeTix.FileManage
                 }
                 if (Book_ID == 0)
                 {
-                    Alert_GoURL("您暂无文件管理功能", "Page_File_Add.aspx");
+                    Alert_GoURL("您暂无文件管理功能", "/Main.aspx");
                 }
 
                 MechIDBack.Text = Book_ID.ToString();

@@ -122,7 +122,7 @@ namespace CalmeTix.FileManage
 
 				for(int i=0;i<ds.Tables[0].Rows.Count;i++)
 				{
-					sFile_PathStr=sFile_PathStr + "\\"+ ds.Tables[0].Rows[i]["File_SaveName"].ToString();
+					sFile_PathStr=sFile_PathStr + "\\"+ Server.HtmlEncode(ds.Tables[0].Rows[i]["File_SaveName"].ToString());
 				}
 			}
 			else
@@ -197,13 +197,13 @@ namespace CalmeTix.FileManage
 					if(i_FileType==0)
 					{
 						s_TypeInfo="<a href='Page_File_List.aspx?Fath_ID=" + i_ID.ToString() + "' title='点击进入该文件夹'>" + "<img src='../Images/FileFlode.png' border='0'></a>";
-						s_FileName="<a href='Page_File_List.aspx?Fath_ID=" + i_ID.ToString() + "' title='点击进入该文件夹'>" + ds.Tables[0].Rows[j]["File_RealName"].ToString() +"</a>";
+						s_FileName="<a href='Page_File_List.aspx?Fath_ID=" + i_ID.ToString() + "' title='点击进入该文件夹'>" + Server.HtmlEncode(ds.Tables[0].Rows[j]["File_RealName"].ToString()) +"</a>";
 						s_FileSize="&nbsp;";
 					}
 					else
 					{
 						s_TypeInfo="<img src='../Images/File.png' border='0'>";
-						s_FileName=ds.Tables[0].Rows[j]["File_RealName"].ToString();
+						s_FileName=Server.HtmlEncode(ds.Tables[0].Rows[j]["File_RealName"].ToString());
 						i_FileSize=int.Parse(ds.Tables[0].Rows[j]["File_Size"].ToString());
 						if(i_FileSize<1024)
 						{
@@ -309,7 +309,7 @@ namespace CalmeTix.FileManage
 			s_ID="0" + s_ID + "0";
 			
 			mySub.Sub_SysAll_InfoDel("Tbl_File_Info","File_Status=99","Empl_Code=@Value0 and ID in(select ID from dbo.f_getIDList(@Value1))", sEmpl_Code, s_ID);
-			Alert_GoURL("所选项目删除成功!","Page_File_List.aspx?Fath_ID=" + FathIDBack.Text.ToString());
+			Alert_GoURL("所选项目删除成功!","Page_File_List.aspx?Fath_ID=" + int.Parse(FathIDBack.Text.ToString()).ToString());
 		}
 
 		private void Alert_GoURL(string alermStr,string goUrl)
@@ -346,7 +346,7 @@ namespace CalmeTix.FileManage
 			s_ID="0" + s_ID + "0";
 			
 			mySub.Sub_SysAll_InfoDel("Tbl_File_Info","File_Status=1","Empl_Code=@Value0 and File_Type=0 and ID in(select ID from dbo.f_getIDList(@Value1))", sEmpl_Code, s_ID);
-			Alert_GoURL("所选项目共享成功!","Page_File_List.aspx?Fath_ID=" + FathIDBack.Text.ToString());
+			Alert_GoURL("所选项目共享成功!","Page_File_List.aspx?Fath_ID=" + int.Parse(FathIDBack.Text.ToString()).ToString());
 		}
 
 		protected void Btn_NoShara_Click(object sender, System.EventArgs e)
@@ -358,7 +358,7 @@ namespace CalmeTix.FileManage
 			s_ID="0" + s_ID + "0";
 			
 			mySub.Sub_SysAll_InfoDel("Tbl_File_Info","File_Status=0","Empl_Code=@Value0 and File_Type=0 and ID in(select ID from dbo.f_getIDList(@Value1))", sEmpl_Code, s_ID);
-			Alert_GoURL("所选项目去共享成功!","Page_File_List.aspx?Fath_ID=" + FathIDBack.Text.ToString());
+			Alert_GoURL("所选项目去共享成功!","Page_File_List.aspx?Fath_ID=" + int.Parse(FathIDBack.Text.ToString()).ToString());
 
 		}
 

@@ -56,7 +56,7 @@ namespace CalmeTix.FileManage
                 String dir = string.Empty;
                 String strdir = string.Empty;
 
-                if (Request["File_List"] != null && Request["File_List"].Length > 0)
+                if (Request["File_List"] != null && System.Text.RegularExpressions.Regex.IsMatch(Request["File_List"], "[0-9]"))
                 {
                   dir = mySub.GetRightPara(0, "File_List");
                   dir = System.Text.RegularExpressions.Regex.Replace(dir, "[^0-9,]", "");
@@ -114,7 +114,7 @@ namespace CalmeTix.FileManage
                         strHtml.Append("<tr bgcolor='#ffffff'style='cursor:hand' onmouseover=\"this.style.backgroundColor='#f1f1f1'\" onmouseout=\"this.style.backgroundColor='#ffffff'\">");
                    else
                         strHtml.Append("<tr bgcolor='#dee5fa'style='cursor:hand' onmouseover=\"this.style.backgroundColor='#f1f1f1'\" onmouseout=\"this.style.backgroundColor='#dee5fa'\">");
-                   strHtml.Append("<td height='30' class='tbl_2line_br'><div align='left'>&nbsp;" + myds.Tables[0].Rows[i]["File_RealName"].ToString() + "</div></td>");
+                   strHtml.Append("<td height='30' class='tbl_2line_br'><div align='left'>&nbsp;" + Server.HtmlEncode(myds.Tables[0].Rows[i]["File_RealName"].ToString()) + "</div></td>");
                    strHtml.Append("<td height='30' class='tbl_1line_b'><div align='left'>&nbsp;" + str_File_Type.ToString() + "</div></td>");
                    strHtml.Append("</tr>");
                 }

@@ -80,7 +80,7 @@ namespace CalmeTix.Login
 
                 // 记录登录账号
                 Response.Cookies["NSUsername"].Value = User_Name.Text.ToString().PadLeft(6, '0');
-                Response.Cookies["NSUsername"].Expires = new DateTime(2020, 1, 1);
+                Response.Cookies["NSUsername"].Expires = DateTime.Now.AddYears(1);
                 sUsername = User_Name.Text.ToString();
                 iempl_RGroupID = int.Parse(sInfo[0].ToString());
                 string sName = sUsername.ToString() + "_" + iempl_RGroupID.ToString();

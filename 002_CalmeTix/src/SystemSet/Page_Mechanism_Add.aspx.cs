@@ -222,6 +222,10 @@ namespace CalmeTix.SystemSet
 
         protected void Btn_Edit_Click(object sender, System.EventArgs e)
         {
+            if (EditOK.Text.ToString() == "1")
+            {
+                Alert_GoURL("上级机构不能是本机构或其下级机构！", "Page_Mechanism_Add.aspx");
+            }
             mySub.Sub_Mech_InfoManager(Mech_Code.Text.ToString(),
                 Mech_Name.Text.ToString(), Mech_Address.Text.ToString(), Mech_Manager.Text.ToString(),
                 Mech_Tel.Text.ToString(), Mech_Mail.Text.ToString(), int.Parse(MechFathIDBack.Text.ToString()),

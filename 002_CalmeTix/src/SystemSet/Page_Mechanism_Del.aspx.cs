@@ -75,14 +75,14 @@ namespace CalmeTix.SystemSet
                     if (iCount % 2 == 0) stbMechInfo.Append("<tr bgcolor='#dee5fa' style='cursor:hand' onmouseover=\"this.style.backgroundColor='#f1f1f1'\" onmouseout=\"this.style.backgroundColor='#dee5fa'\">");
                     else stbMechInfo.Append("<tr bgcolor='#ffffff' style='cursor:hand' onmouseover=\"this.style.backgroundColor='#f1f1f1'\" onmouseout=\"this.style.backgroundColor='#ffffff'\">");
 
-                    stbMechInfo.Append("<td height='30' class='tbl_2line_br'><div align='left'>&nbsp;" + dstMechData.Tables[0].Rows[iCount]["Mech_Code"].ToString()
+                    stbMechInfo.Append("<td height='30' class='tbl_2line_br'><div align='left'>&nbsp;" + Server.HtmlEncode(dstMechData.Tables[0].Rows[iCount]["Mech_Code"].ToString())
                         + "</a></div></td>");
-                    stbMechInfo.Append("<td height='30' class='tbl_2line_br'><div align='left'>&nbsp;" + dstMechData.Tables[0].Rows[iCount]["Mech_Name"].ToString() + "</div></td>");
-                    stbMechInfo.Append("<td height='30' class='tbl_2line_br'><div align='left'>&nbsp;" + dstMechData.Tables[0].Rows[iCount]["Mech_Manager"].ToString() + "</div></td>");
-                    stbMechInfo.Append("<td height='30' class='tbl_2line_br'><div align='left'>&nbsp;" + dstMechData.Tables[0].Rows[iCount]["Mech_Tel"].ToString() + "</div></td>");
-                    stbMechInfo.Append("<td height='30' class='tbl_2line_br'><div align='left'>&nbsp;" + dstMechData.Tables[0].Rows[iCount]["Mech_Address"].ToString() + "</div></td>");
-                    stbMechInfo.Append("<td height='30' class='tbl_2line_br'><div align='left'>&nbsp;" + dstMechData.Tables[0].Rows[iCount]["Mech_Mail"].ToString() + "</div></td>");
-                    stbMechInfo.Append("<td height='30' class='tbl_1line_b'>&nbsp;" + dstMechData.Tables[0].Rows[iCount]["Mech_MarkInfo"].ToString() + "</td>");
+                    stbMechInfo.Append("<td height='30' class='tbl_2line_br'><div align='left'>&nbsp;" + Server.HtmlEncode(dstMechData.Tables[0].Rows[iCount]["Mech_Name"].ToString()) + "</div></td>");
+                    stbMechInfo.Append("<td height='30' class='tbl_2line_br'><div align='left'>&nbsp;" + Server.HtmlEncode(dstMechData.Tables[0].Rows[iCount]["Mech_Manager"].ToString()) + "</div></td>");
+                    stbMechInfo.Append("<td height='30' class='tbl_2line_br'><div align='left'>&nbsp;" + Server.HtmlEncode(dstMechData.Tables[0].Rows[iCount]["Mech_Tel"].ToString()) + "</div></td>");
+                    stbMechInfo.Append("<td height='30' class='tbl_2line_br'><div align='left'>&nbsp;" + Server.HtmlEncode(dstMechData.Tables[0].Rows[iCount]["Mech_Address"].ToString()) + "</div></td>");
+                    stbMechInfo.Append("<td height='30' class='tbl_2line_br'><div align='left'>&nbsp;" + Server.HtmlEncode(dstMechData.Tables[0].Rows[iCount]["Mech_Mail"].ToString()) + "</div></td>");
+                    stbMechInfo.Append("<td height='30' class='tbl_1line_b'>&nbsp;" + Server.HtmlEncode(dstMechData.Tables[0].Rows[iCount]["Mech_MarkInfo"].ToString()) + "</td>");
                     stbMechInfo.Append("</tr>");
                 }
                 stbMechInfo.Append("</table>");

@@ -213,7 +213,7 @@ namespace CalmeTix.SystemSet
             if (SMechFathIDBack.Text.ToString().Length > 0)
                 iSMech_FathID = int.Parse(SMechFathIDBack.Text.ToString());
             else
-                iSMech_FathID = 1;
+                iSMech_FathID = -1;
             ShowMechInfo(1, SMech_Code.Text.ToString(), SMech_Name.Text.ToString(), iSMech_FathID);
         }
         protected void Btn_Del_Click(object sender, System.EventArgs e)

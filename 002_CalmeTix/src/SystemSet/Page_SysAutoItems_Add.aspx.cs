@@ -229,9 +229,12 @@ namespace CalmeTix.SystemSet
 
 		protected void Btn_Edit_Click(object sender, System.EventArgs e)
 		{
-			// A non-zero ID updates the existing item. Whether a node under the item itself was
-			// picked as the new parent is recorded in EditOK, but this method does not read
-			// EditOK.
+			// A non-zero ID updates the existing item. A node under the item itself picked as the
+			// new parent is recorded in EditOK and refused here.
+			if(EditOK.Text.ToString() == "1")
+			{
+				Alert_GoURL("不能选择本类别或其下级类别作为上级类别！","Page_SysAutoItems_Add.aspx");
+			}
 			mySub.Sub_SysAutoItems_InfoManager(Item_Name.Text.ToString(),int.Parse(MechFathIDBack.Text.ToString()),int.Parse(MechIDBack.Text.ToString()));
 			Alert_GoURL("修改系统动态项目信息成功!","Page_SysAutoItems_Add.aspx");
 		}

@@ -30,6 +30,15 @@ namespace CalmeTix.SystemSet
 
         protected void Page_Load(object sender, EventArgs e)
         {
+            //只有被授予本页菜单的权限组可以访问
+            string[] theName = User.Identity.Name.ToString().Split('_');
+            DataSet myds = mySub.Page_GetData("Tbl_RightGroup_Info", "*", "ID", 1, 1, 0, 1, " RGroup_Status!=99 and ID=" + int.Parse(theName[1]).ToString());
+            string rlist = myds.Tables[0].Rows.Count != 0 ? "0" + myds.Tables[0].Rows[0]["RGroup_RList"].ToString() : "0";
+            myds = mySub.Page_GetData("Tbl_SysMenu_Info", "ID", "ID", 1, 1, 0, 1, " ID in(" + rlist + ") and Menu_Url='" + Request.Url.AbsolutePath.Replace("'", "''") + "' and Menu_Status!=99");
+            if (myds.Tables[0].Rows.Count == 0)
+            {
+                Alert_GoURL("您暂无权限访问该功能，请与管理员联系!", "/Main.aspx");
+            }
             Btn_Del.Attributes.Add("OnClick", "return winconfirm()");
             if (!this.Page.IsPostBack)
             {

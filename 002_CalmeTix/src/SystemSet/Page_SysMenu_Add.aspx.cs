@@ -234,6 +234,10 @@ namespace CalmeTix.SystemSet
 
             protected void Btn_Edit_Click(object sender, System.EventArgs e)
             {
+                if (EditOK.Text.ToString() == "1")
+                {
+                    Alert_GoURL("上级菜单不能是本菜单或其下级菜单！", "Page_SysMenu_Add.aspx");
+                }
                 //修改信息
                 mySub.Sub_SysMenu_InfoManager(int.Parse(Menu_Order.SelectedItem.Value.ToString()), int.Parse(Menu_Menu.SelectedItem.Value.ToString()), int.Parse(MechFathIDBack.Text.ToString()), int.Parse(Menu_No.Text.ToString()), Menu_NameNew.Text.ToString(), Menu_UrlNew.Text.ToString(), int.Parse(MechIDBack.Text.ToString()));
                 Alert_GoURL("系统菜单修改成功!", "Page_SysMenu_Add.aspx?Mech_ID=" + MechIDBack.Text.ToString());

@@ -142,9 +142,10 @@ namespace CalmeTix.SystemSet
 		{
 			try
 			{
-				mySub.Sub_SysUser_InfoManager(Empl_Code.Text.ToString(),CreateRandomPass(6),Empl_Name.Text.ToString(),
+				string sNewPass=CreateRandomPass(6);
+				mySub.Sub_SysUser_InfoManager(Empl_Code.Text.ToString(),sNewPass,Empl_Name.Text.ToString(),
 					Empl_Position.Text.ToString(),int.Parse(SMechFathIDBack.Text.ToString()),int.Parse(RGroup_ID.SelectedItem.Value.ToString()),0);
-				Alert_GoURL("新增系统操作人员信息成功!","Page_SystemUser_Add.aspx");
+				Alert_GoURL("新增系统操作人员信息成功!初始密码为："+sNewPass,"Page_SystemUser_Add.aspx");
 			}
 			catch(Exception ee)
 			{

@@ -314,7 +314,7 @@ namespace CalmeTix.SystemSet
             if (SMechFathIDBack.Text.ToString().Length > 0)
                 intSMech_FathID = int.Parse(SMechFathIDBack.Text.ToString());
             else
-                intSMech_FathID =1;
+                intSMech_FathID =-1;
 
             //调用显示函数
             ShowUserInfo(1, Empl_Code.Text.ToString(), Empl_Name.Text.ToString(), intSMech_FathID, int.Parse(RGroup_ID.SelectedItem.Value.ToString()));
