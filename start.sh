@@ -21,7 +21,7 @@ fi
 runuser -u postgres -- psql -q -c "do \$\$ begin if not exists (select from pg_roles where rolname = 'calmetix') then create role calmetix login password 'calmetix'; end if; end \$\$"
 runuser -u postgres -- dropdb --if-exists calmetix
 runuser -u postgres -- createdb -O calmetix -E UTF8 -T template0 calmetix
-PGPASSWORD=calmetix psql -q -h 127.0.0.1 -U calmetix -d calmetix -v ON_ERROR_STOP=1 -f 002_CalmeTix/db/CalmeTix.sql >/dev/null
+PGPASSWORD=calmetix psql -q -h 127.0.0.1 -U calmetix -d calmetix -v ON_ERROR_STOP=1 -f CalmeTix/db/CalmeTix.sql >/dev/null
 
 wait_port() {
     for _ in $(seq 1 120); do
@@ -38,7 +38,7 @@ echo $! >.run/sqlserver.pid
 wait_port 1433
 
 mkdir -p /var/lib/calmetix/files
-nohup fastcgi-mono-server4 /applications=/:"$top/002_CalmeTix/src" /socket=tcp:127.0.0.1:9000 >.run/fastcgi.log 2>&1 &
+nohup fastcgi-mono-server4 /applications=/:"$top/CalmeTix/src" /socket=tcp:127.0.0.1:9000 >.run/fastcgi.log 2>&1 &
 echo $! >.run/fastcgi.pid
 wait_port 9000
 nginx -p "$top/" -c "$top/nginx.conf"

@@ -1,5 +1,5 @@
 -- CalmeTix database for PostgreSQL: tables, the stored procedures that
--- ObroLix (001_ObroLix/src/SubInfo.cs) calls, the table functions that the
+-- ObroLix (ObroLix/src/SubInfo.cs) calls, the table functions that the
 -- pages' where-strings call (schema dbo), and seed rows.
 --
 -- The SQL Server stand-in (stubs/SqlServer) calls each procedure as
