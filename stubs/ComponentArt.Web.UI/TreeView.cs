@@ -10,16 +10,12 @@ using System.Web.UI.WebControls;
 
 namespace ComponentArt.Web.UI
 {
-    public class NavigationNode
-    {
-        public string Text { get; set; }
-        public string Value { get; set; }
-    }
-
-    public class TreeViewNode : NavigationNode
+    public class TreeViewNode
     {
         private readonly List<TreeViewNode> nodes = new List<TreeViewNode>();
 
+        public string Text { get; set; }
+        public string Value { get; set; }
         public bool Expanded { get; set; }
 
         public List<TreeViewNode> Nodes

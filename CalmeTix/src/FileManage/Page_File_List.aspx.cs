@@ -213,11 +213,11 @@ namespace CalmeTix.FileManage
 						{
 							if(i_FileSize<1048576)
 							{
-								s_FileSize=((double)(i_FileSize)/(double)1024).ToString("0.00") + "KB";
+								s_FileSize=((double)i_FileSize/1024).ToString("0.00") + "KB";
 							}
 							else
 							{
-								s_FileSize=((double)(i_FileSize)/(double)(1024*1024)).ToString("0.00") + "M";
+								s_FileSize=((double)i_FileSize/(1024*1024)).ToString("0.00") + "M";
 							}
 						}
 					}

@@ -204,8 +204,8 @@ namespace CalmeTix.SystemSet
 
         protected void TreeView1_NodeSelected(object sender, ComponentArt.Web.UI.TreeViewNodeEventArgs e)
         {
-            SMech_FathName.Text = ((ComponentArt.Web.UI.NavigationNode)e.Node).Text;
-            SMechFathIDBack.Text = int.Parse(((ComponentArt.Web.UI.NavigationNode)e.Node).Value).ToString();
+            SMech_FathName.Text = e.Node.Text;
+            SMechFathIDBack.Text = int.Parse(e.Node.Value).ToString();
         }
         protected void Btn_Search_Click(object sender, System.EventArgs e)
         {

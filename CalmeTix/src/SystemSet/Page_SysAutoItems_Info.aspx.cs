@@ -213,8 +213,8 @@ namespace CalmeTix.SystemSet
         }
         protected void TreeView1_NodeSelected(object sender, ComponentArt.Web.UI.TreeViewNodeEventArgs e)
         {
-            this.SMech_FathName.Text = ((String)e.Node.Text);
-            SMechFathIDBack.Text = Int32.Parse(((String)e.Node.Value)).ToString();
+            this.SMech_FathName.Text = e.Node.Text;
+            SMechFathIDBack.Text = Int32.Parse(e.Node.Value).ToString();
         }
         protected void Btn_Del_Click(object sender, EventArgs e)
         {
