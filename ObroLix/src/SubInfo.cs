@@ -179,7 +179,7 @@ namespace ObroLix
             {
                 if (ParaType == 1)
                 {
-                    if (System.Text.RegularExpressions.Regex.IsMatch(@ReturnStr, @"^\d*$"))
+                    if (System.Text.RegularExpressions.Regex.IsMatch(ReturnStr, @"^\d*$"))
                     {
                         ReturnStr = ReturnStr.ToString();
                     }
@@ -521,10 +521,10 @@ namespace ObroLix
         /// <summary>
         /// 根据权限组ID取相应的名称
         /// </summary>
-        public string Sub_RGroup_GetNameByID(int departID)
+        public string Sub_RGroup_GetNameByID(int RGroup_ID)
         {
             string Re_Str = "未分配";
-            if (departID == -1 || departID.ToString().Length <= 0 || departID == 0)
+            if (RGroup_ID == -1 || RGroup_ID.ToString().Length <= 0 || RGroup_ID == 0)
             {
                 Re_Str = "未分配";
             }
@@ -537,7 +537,7 @@ namespace ObroLix
                     MyCommand.CommandType = CommandType.StoredProcedure;
                     MyCommand.Connection = myConn.OpenConn();
                     MyCommand.Parameters.Add("@Mech_ID", SqlDbType.Int);
-                    MyCommand.Parameters["@Mech_ID"].Value = departID;
+                    MyCommand.Parameters["@Mech_ID"].Value = RGroup_ID;
                     Re_Str = MyCommand.ExecuteScalar().ToString();
                 }
                 catch
@@ -550,12 +550,12 @@ namespace ObroLix
         }
 
         /// <summary>
-        /// 根据categroyid取相应的名称
+        /// 根据categoryid取相应的名称
         /// </summary>
-        public string Sub_AutoItems_GetNameByID(int departID)
+        public string Sub_AutoItems_GetNameByID(int Item_ID)
         {
             string Re_Str = "未分配";
-            if (departID == -1 || departID.ToString().Length <= 0 || departID == 0)
+            if (Item_ID == -1 || Item_ID.ToString().Length <= 0 || Item_ID == 0)
             {
                 Re_Str = "未分配";
             }
@@ -568,7 +568,7 @@ namespace ObroLix
                     MyCommand.CommandType = CommandType.StoredProcedure;
                     MyCommand.Connection = myConn.OpenConn();
                     MyCommand.Parameters.Add("@Mech_ID", SqlDbType.Int);
-                    MyCommand.Parameters["@Mech_ID"].Value = departID;
+                    MyCommand.Parameters["@Mech_ID"].Value = Item_ID;
                     Re_Str = MyCommand.ExecuteScalar().ToString();
                 }
                 catch
@@ -715,7 +715,7 @@ namespace ObroLix
         /// </summary>
         public int Sub_File_GetBootIDByCode(string Empl_Code)
         {
-            int Re_Str = 0;
+            int Re_ID = 0;
             try
             {
                 SqlCommand MyCommand = new SqlCommand();
@@ -724,14 +724,14 @@ namespace ObroLix
                 MyCommand.Connection = myConn.OpenConn();
                 MyCommand.Parameters.Add("@Empl_Code", SqlDbType.VarChar, 50);
                 MyCommand.Parameters["@Empl_Code"].Value = Empl_Code;
-                Re_Str = int.Parse(MyCommand.ExecuteScalar().ToString());
+                Re_ID = int.Parse(MyCommand.ExecuteScalar().ToString());
             }
             catch
             {
-                Re_Str = 0;
+                Re_ID = 0;
             }
             myConn.CloseConn();
-            return Re_Str;
+            return Re_ID;
         }
 
         /// <summary>
@@ -739,7 +739,7 @@ namespace ObroLix
         /// </summary>
         public int Sub_File_GetFathIDbyID(int File_ID)
         {
-            int Re_Str = 0;
+            int Re_ID = 0;
             try
             {
                 SqlCommand MyCommand = new SqlCommand();
@@ -748,14 +748,14 @@ namespace ObroLix
                 MyCommand.Connection = myConn.OpenConn();
                 MyCommand.Parameters.Add("@File_ID", SqlDbType.Int);
                 MyCommand.Parameters["@File_ID"].Value = File_ID;
-                Re_Str = int.Parse(MyCommand.ExecuteScalar().ToString());
+                Re_ID = int.Parse(MyCommand.ExecuteScalar().ToString());
             }
             catch
             {
-                Re_Str = 0;
+                Re_ID = 0;
             }
             myConn.CloseConn();
-            return Re_Str;
+            return Re_ID;
         }
 
         /// <summary>
@@ -796,10 +796,10 @@ namespace ObroLix
         /// </summary>
         public int Sub_File_GetFileTypeByID(int File_ID)
         {
-            int Re_Str = 1;
+            int Re_Type = 1;
             if (File_ID == -1 || File_ID.ToString().Length <= 0 || File_ID == 0)
             {
-                Re_Str = 0;
+                Re_Type = 0;
             }
             else
             {
@@ -811,15 +811,15 @@ namespace ObroLix
                     MyCommand.Connection = myConn.OpenConn();
                     MyCommand.Parameters.Add("@File_ID", SqlDbType.Int);
                     MyCommand.Parameters["@File_ID"].Value = File_ID;
-                    Re_Str = int.Parse(MyCommand.ExecuteScalar().ToString());
+                    Re_Type = int.Parse(MyCommand.ExecuteScalar().ToString());
                 }
                 catch
                 {
-                    Re_Str = 0;
+                    Re_Type = 0;
                 }
                 myConn.CloseConn();
             }
-            return Re_Str;
+            return Re_Type;
         }
 
         /// <summary>
