@@ -33,10 +33,10 @@ namespace CalmeTix.SystemSet
                     iPage = int.Parse(mySub.GetRightPara(1, "Page"));
                 }
 
-                ShowUserInfo(iPage);
+                ShowRGroupInfo(iPage);
             }
         }
-        private void ShowUserInfo(int IntPage)
+        private void ShowRGroupInfo(int IntPage)
         {
             string sShortStr = string.Empty;
             string sWhereStr = " RGroup_Status!=99";
@@ -55,7 +55,7 @@ namespace CalmeTix.SystemSet
             {
                 string strID = string.Empty;
                 string sEmplNameList = string.Empty;
-                string[] cssArray;
+                string[] arrEmplID;
 
                 for (int i = 0; i < ds.Tables[0].Rows.Count; i++)
                 {
@@ -69,10 +69,10 @@ namespace CalmeTix.SystemSet
                     else
                     {
                         sEmplNameList = "";
-                        cssArray = strID.Split(',');
-                        for (int j = 1; j < cssArray.Length - 1; j++)
+                        arrEmplID = strID.Split(',');
+                        for (int j = 1; j < arrEmplID.Length - 1; j++)
                         {
-                            sEmplNameList = sEmplNameList + Server.HtmlEncode(mySub.Sub_Manager_GetNameByID(int.Parse(cssArray[j].ToString()))) + ",";
+                            sEmplNameList = sEmplNameList + Server.HtmlEncode(mySub.Sub_Manager_GetNameByID(int.Parse(arrEmplID[j].ToString()))) + ",";
                         }
                     }
 

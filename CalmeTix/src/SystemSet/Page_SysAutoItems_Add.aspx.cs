@@ -48,7 +48,7 @@ namespace CalmeTix.SystemSet
 				buildTree();
 				buildTree2();
 
-				// The value 1 is never used when Mech_ID is missing, because ShowMechInfo is only
+				// The value 1 is never used when Mech_ID is missing, because ShowItemInfo is only
 				// called in the edit branch.
 				int iItem_ID = 1;
 				if(Request["Mech_ID"] != null && Request["Mech_ID"].Length > 0)
@@ -63,7 +63,7 @@ namespace CalmeTix.SystemSet
 					Btn_Del.Visible = true;
 					Btn_Cancel.Visible = true;
 					
-					ShowMechInfo(iItem_ID);
+					ShowItemInfo(iItem_ID);
 				}
 				else
 				{
@@ -77,15 +77,15 @@ namespace CalmeTix.SystemSet
 		}
 
 		/// <summary>
-        /// 显示设备信息
+        /// 显示类别信息
 		/// </summary>
-		private void ShowMechInfo(int Mech_ID)
+		private void ShowItemInfo(int Item_ID)
 		{
 			DataSet ds = new DataSet();
 			DataSet dsTemp = new DataSet();
             // This loads a single row by ID. A missing row sends the user away with an alert, and
             // Response.End stops the page.
-            ds = mySub.Page_GetData("Tbl_SysAutoItems_Info","*","ID",1,1,0,1," ID="+Mech_ID.ToString());
+            ds = mySub.Page_GetData("Tbl_SysAutoItems_Info","*","ID",1,1,0,1," ID="+Item_ID.ToString());
 			if(ds.Tables[0].Rows.Count != 0)
 			{
 				Item_Name.Text = ds.Tables[0].Rows[0]["Item_Name"].ToString();
@@ -269,17 +269,17 @@ namespace CalmeTix.SystemSet
 			MechFathIDBack.Text = int.Parse(e.Node.Value).ToString();
 		
 		
-			//判断被选父级ID是否当前子菜单
+			//判断被选父级ID是否当前子类别
 			if(MechIDBack.Text.ToString().Length > 0)
 			{
-				int iMenu_FathID = int.Parse(e.Node.Value);
-				int iMechID;
-				int.TryParse(MechIDBack.Text.ToString(), out iMechID);
+				int iItem_FathID = int.Parse(e.Node.Value);
+				int iItemID;
+				int.TryParse(MechIDBack.Text.ToString(), out iItemID);
 				DataSet ds = new DataSet();
 				
                 // A row comes back when the chosen parent is in the result of f_getChildAutoItem
                 // for the current item. EditOK="1" marks that case for the page.
-                ds = mySub.Page_GetData("Tbl_SysAutoItems_Info","*","ID",1,1,0,1," ID="+iMenu_FathID+" and ID in (select ID from dbo.f_getChildAutoItem("+iMechID+"))");
+                ds = mySub.Page_GetData("Tbl_SysAutoItems_Info","*","ID",1,1,0,1," ID="+iItem_FathID+" and ID in (select ID from dbo.f_getChildAutoItem("+iItemID+"))");
 				if(ds.Tables[0].Rows.Count != 0)
 				{
 					EditOK.Text = "1";

@@ -69,11 +69,11 @@ namespace CalmeTix.SystemSet
                     }
                 }
 
-                ShowMechInfo(IntPage, sSItems_Name, iSMech_FathID);
+                ShowItemInfo(IntPage, sSItems_Name, iSMech_FathID);
             }
         }
 
-        private void ShowMechInfo(Int32 IntPage, string sSItems_Name, Int32 iSMech_FathID)
+        private void ShowItemInfo(Int32 IntPage, string sSItems_Name, Int32 iSMech_FathID)
         {
             string NowUrl = "&SItems_Name=" + Server.UrlEncode(sSItems_Name) + (iSMech_FathID != -1 ? "&SMech_FathID=" + iSMech_FathID.ToString() : "");
 
@@ -84,30 +84,30 @@ namespace CalmeTix.SystemSet
                 strWhere = strWhere + " and ID in(select ID from dbo.f_getChildAutoItem(" + iSMech_FathID.ToString() + "))";
             }
 
-            System.Text.StringBuilder stbMechInfo = new System.Text.StringBuilder();
-            stbMechInfo.Append("<table width='100%' border='0' cellspacing='0' cellpadding='0'><tr>");
-            stbMechInfo.Append("<td height='35' width='50px' background='../Images/List_bg.png' class='tbl_2line_br'><div align='center'><strong>选择</strong></div></td>");
-            stbMechInfo.Append("<td height='35' background='../Images/List_bg.png' class='tbl_2line_br'><div align='left'>&nbsp;<strong>所属类别</strong></div></td>");
-            stbMechInfo.Append("<td background='../Images/List_bg.png' class='tbl_2line_br'><div align='left'>&nbsp;<strong>项目名称</strong></div></td>");
-            stbMechInfo.Append("<td background='../Images/List_bg.png' class='tbl_1line_b'><div align='left'>&nbsp;<strong>录入日期</strong></div></td>");
-            DataSet dstMechData = new System.Data.DataSet();
-            Int32 iItem_Count = 0;
-            dstMechData = mySub.Page_GetData("Tbl_SysAutoItems_Info", "*", "ID", iPage_Contain, IntPage, 0, 1, strWhere);
-            if (dstMechData.Tables[0].Rows.Count > 0)
+            System.Text.StringBuilder stbItemInfo = new System.Text.StringBuilder();
+            stbItemInfo.Append("<table width='100%' border='0' cellspacing='0' cellpadding='0'><tr>");
+            stbItemInfo.Append("<td height='35' width='50px' background='../Images/List_bg.png' class='tbl_2line_br'><div align='center'><strong>选择</strong></div></td>");
+            stbItemInfo.Append("<td height='35' background='../Images/List_bg.png' class='tbl_2line_br'><div align='left'>&nbsp;<strong>所属类别</strong></div></td>");
+            stbItemInfo.Append("<td background='../Images/List_bg.png' class='tbl_2line_br'><div align='left'>&nbsp;<strong>项目名称</strong></div></td>");
+            stbItemInfo.Append("<td background='../Images/List_bg.png' class='tbl_1line_b'><div align='left'>&nbsp;<strong>录入日期</strong></div></td>");
+            DataSet dstItemData = new System.Data.DataSet();
+            Int32 iItem_ID = 0;
+            dstItemData = mySub.Page_GetData("Tbl_SysAutoItems_Info", "*", "ID", iPage_Contain, IntPage, 0, 1, strWhere);
+            if (dstItemData.Tables[0].Rows.Count > 0)
             {
-                for (Int32 iCount = 0; iCount < dstMechData.Tables[0].Rows.Count; iCount++)
+                for (Int32 iCount = 0; iCount < dstItemData.Tables[0].Rows.Count; iCount++)
                 {
-                    iItem_Count = Int32.Parse(dstMechData.Tables[0].Rows[iCount]["ID"].ToString());
+                    iItem_ID = Int32.Parse(dstItemData.Tables[0].Rows[iCount]["ID"].ToString());
 
-                    if (iCount % 2 == 0) stbMechInfo.Append("<tr bgcolor='#ffffff' onclick='pickrow(this);' style='cursor:hand' onmouseover=\"this.style.backgroundColor='#f1f1f1'\" onmouseout=\"this.style.backgroundColor='#ffffff'\">");
-                    else stbMechInfo.Append("<tr bgcolor='#dee5fa' onclick='pickrow(this);' style='cursor:hand' onmouseover=\"this.style.backgroundColor='#f1f1f1'\" onmouseout=\"this.style.backgroundColor='#dee5fa'\">");
+                    if (iCount % 2 == 0) stbItemInfo.Append("<tr bgcolor='#ffffff' onclick='pickrow(this);' style='cursor:hand' onmouseover=\"this.style.backgroundColor='#f1f1f1'\" onmouseout=\"this.style.backgroundColor='#ffffff'\">");
+                    else stbItemInfo.Append("<tr bgcolor='#dee5fa' onclick='pickrow(this);' style='cursor:hand' onmouseover=\"this.style.backgroundColor='#f1f1f1'\" onmouseout=\"this.style.backgroundColor='#dee5fa'\">");
 
-                    stbMechInfo.Append("<td height='30' width='50px' class='tbl_2line_br'><div align='center'><input name='User_IDCheck:" + iItem_Count.ToString() + "' type='checkbox' value='" + iItem_Count + "' onclick='javascript:checkOne(this);'>");
-                    stbMechInfo.Append("<td height='30' class='tbl_2line_br'><div align='left'>&nbsp;" + mySub.Sub_AutoItems_GetNameByID(Int32.Parse(dstMechData.Tables[0].Rows[iCount]["Item_FathID"].ToString()))
+                    stbItemInfo.Append("<td height='30' width='50px' class='tbl_2line_br'><div align='center'><input name='User_IDCheck:" + iItem_ID.ToString() + "' type='checkbox' value='" + iItem_ID + "' onclick='javascript:checkOne(this);'>");
+                    stbItemInfo.Append("<td height='30' class='tbl_2line_br'><div align='left'>&nbsp;" + mySub.Sub_AutoItems_GetNameByID(Int32.Parse(dstItemData.Tables[0].Rows[iCount]["Item_FathID"].ToString()))
                         + "</a></div></td>");
-                    stbMechInfo.Append("<td height='30' class='tbl_2line_br'><div align='left'>&nbsp;" + dstMechData.Tables[0].Rows[iCount]["Item_Name"].ToString() + "</div></td>");
-                    stbMechInfo.Append("<td height='30' class='tbl_1line_b'><div align='left'>&nbsp;" + dstMechData.Tables[0].Rows[iCount]["Item_AddTime"].ToString() + "</div></td>");
-                    stbMechInfo.Append("</tr>");
+                    stbItemInfo.Append("<td height='30' class='tbl_2line_br'><div align='left'>&nbsp;" + dstItemData.Tables[0].Rows[iCount]["Item_Name"].ToString() + "</div></td>");
+                    stbItemInfo.Append("<td height='30' class='tbl_1line_b'><div align='left'>&nbsp;" + dstItemData.Tables[0].Rows[iCount]["Item_AddTime"].ToString() + "</div></td>");
+                    stbItemInfo.Append("</tr>");
                 }
 
                 DataSet dstRecord = new System.Data.DataSet();
@@ -119,43 +119,43 @@ namespace CalmeTix.SystemSet
                 else iTotalPage = iTotalData / iPage_Contain + 1;
 
 
-                stbMechInfo.Append("<tr>");
-                stbMechInfo.Append("<td height='30' colspan='4' bgcolor='#ffffff'>" +
+                stbItemInfo.Append("<tr>");
+                stbItemInfo.Append("<td height='30' colspan='4' bgcolor='#ffffff'>" +
                                        "<div align='right'>&nbsp;&nbsp;&nbsp;&nbsp;共" + iTotalData + "条记录&nbsp;&nbsp;&nbsp;&nbsp;");
 
                 if (IntPage == 1 && iTotalPage > 1)
                 {
-                    stbMechInfo.Append("第" + IntPage + "页/共" + iTotalPage + "页&nbsp;&nbsp;首页&nbsp;&nbsp;上一页&nbsp;&nbsp;<a href='?page=" + (IntPage + 1) + NowUrl + "'>下一页</a>&nbsp;&nbsp;" +
+                    stbItemInfo.Append("第" + IntPage + "页/共" + iTotalPage + "页&nbsp;&nbsp;首页&nbsp;&nbsp;上一页&nbsp;&nbsp;<a href='?page=" + (IntPage + 1) + NowUrl + "'>下一页</a>&nbsp;&nbsp;" +
                                         "<a href='?page=" + iTotalPage + NowUrl + "'>尾页</a>&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;");
                 }
                 else
                 {
                     if (iTotalPage == 1)
                     {
-                        stbMechInfo.Append("第" + IntPage + "页/共" + iTotalPage + "页&nbsp;&nbsp;首页&nbsp;&nbsp;上一页&nbsp;&nbsp;下一页&nbsp;&nbsp;尾页&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;");
+                        stbItemInfo.Append("第" + IntPage + "页/共" + iTotalPage + "页&nbsp;&nbsp;首页&nbsp;&nbsp;上一页&nbsp;&nbsp;下一页&nbsp;&nbsp;尾页&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;");
                     }
                     else if (IntPage == iTotalPage && iTotalPage != 1)
                     {
-                        stbMechInfo.Append("第" + IntPage + "页/共" + iTotalPage + "页&nbsp;&nbsp;<a href='?page=1" + NowUrl + "'>首页</a>&nbsp;&nbsp;<a href='?page=" + (IntPage - 1) + NowUrl + "'>上一页</a>&nbsp;&nbsp;" +
+                        stbItemInfo.Append("第" + IntPage + "页/共" + iTotalPage + "页&nbsp;&nbsp;<a href='?page=1" + NowUrl + "'>首页</a>&nbsp;&nbsp;<a href='?page=" + (IntPage - 1) + NowUrl + "'>上一页</a>&nbsp;&nbsp;" +
                                         "下一页&nbsp;&nbsp;尾页&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;");
                     }
                     else
                     {
-                        stbMechInfo.Append("第" + IntPage + "页/共" + iTotalPage + "页&nbsp;&nbsp;<a href='?page=1" + NowUrl + "'>首页</a>&nbsp;&nbsp;<a href='?page=" + (IntPage - 1) + NowUrl + "'>上一页</a>&nbsp;&nbsp;" +
+                        stbItemInfo.Append("第" + IntPage + "页/共" + iTotalPage + "页&nbsp;&nbsp;<a href='?page=1" + NowUrl + "'>首页</a>&nbsp;&nbsp;<a href='?page=" + (IntPage - 1) + NowUrl + "'>上一页</a>&nbsp;&nbsp;" +
                                         "<a href='?page=" + (IntPage + 1) + NowUrl + "'>下一页</a>&nbsp;&nbsp;<a href='?page=" + iTotalPage + NowUrl + "'>尾页</a>&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;");
                     }
                 }
 
-                stbMechInfo.Append("</div></td></tr></table>");
+                stbItemInfo.Append("</div></td></tr></table>");
             }
             else
             {
-                stbMechInfo.Append("<tr>");
-                stbMechInfo.Append("<td height='30' colspan='4' bgcolor='#ffffff'><div align='center'>暂时没有相关记录!</div></td>");
-                stbMechInfo.Append("</tr></table>");
+                stbItemInfo.Append("<tr>");
+                stbItemInfo.Append("<td height='30' colspan='4' bgcolor='#ffffff'><div align='center'>暂时没有相关记录!</div></td>");
+                stbItemInfo.Append("</tr></table>");
             }
 
-            ShowInfo.Text = stbMechInfo.ToString();
+            ShowInfo.Text = stbItemInfo.ToString();
         }
 
         private void buildTree()
@@ -209,7 +209,7 @@ namespace CalmeTix.SystemSet
             Int32 iSMech_FathID = -1;
             if (SMechFathIDBack.Text.ToString().Length < 1) iSMech_FathID = -1;
             else iSMech_FathID = Int32.Parse(SMechFathIDBack.Text.ToString());
-            ShowMechInfo(1, Item_Name.Text.ToString(), iSMech_FathID);
+            ShowItemInfo(1, Item_Name.Text.ToString(), iSMech_FathID);
         }
         protected void TreeView1_NodeSelected(object sender, ComponentArt.Web.UI.TreeViewNodeEventArgs e)
         {

@@ -43,12 +43,12 @@ namespace CalmeTix.SystemSet
 
             string theURLStr = Request.Url.AbsolutePath;
             string username = User.Identity.Name.ToString();
-            int user_id = 0;
+            int iRGroup_ID = 0;
             string[] theName = username.Split('_');
-            user_id = int.Parse(theName[1].ToString());
+            iRGroup_ID = int.Parse(theName[1].ToString());
             string rlist = string.Empty;
             System.Data.DataSet myds = new System.Data.DataSet();
-            myds = mySub.Page_GetData("Tbl_RightGroup_Info", "*", "ID", 1, 1, 0, 1, " RGroup_Status!=99 and ID=" + user_id.ToString());
+            myds = mySub.Page_GetData("Tbl_RightGroup_Info", "*", "ID", 1, 1, 0, 1, " RGroup_Status!=99 and ID=" + iRGroup_ID.ToString());
             if (myds.Tables[0].Rows.Count != 0)
             {
                 //获取组权限字符串
@@ -74,17 +74,17 @@ namespace CalmeTix.SystemSet
             {
                 buildTree2();
                 buildTree();
-                int Mech_ID = 1;
+                int Menu_ID = 1;
                 if (Request["Mech_ID"] != null && Request["Mech_ID"].Length > 0)
                 {
-                    Mech_ID = int.Parse(mySub.GetRightPara(1, "Mech_ID").ToString());
+                    Menu_ID = int.Parse(mySub.GetRightPara(1, "Mech_ID").ToString());
                     Btn_Edit.Visible = true;
-                    MechIDBack.Text = Mech_ID.ToString();
+                    MechIDBack.Text = Menu_ID.ToString();
                     //更改保存按钮可见性
                     Btn_Add.Visible = false;
                     Btn_Edit.Visible = true;
                     Btn_Del.Visible = true;
-                    ShowMechInfo(Mech_ID);
+                    ShowMenuInfo(Menu_ID);
                 }
                 else
                 {
@@ -98,11 +98,11 @@ namespace CalmeTix.SystemSet
         #endregion
 
         #region  PublicFunction
-        private void ShowMechInfo(int Mech_ID)
+        private void ShowMenuInfo(int Menu_ID)
         {
             System.Data.DataSet myds = new System.Data.DataSet();
             System.Data.DataSet myds2 = new System.Data.DataSet();
-            myds = mySub.Page_GetData("Tbl_SysMenu_Info", "*", "ID", 1, 1, 0, 1, " ID=" + Mech_ID.ToString());
+            myds = mySub.Page_GetData("Tbl_SysMenu_Info", "*", "ID", 1, 1, 0, 1, " ID=" + Menu_ID.ToString());
             if (myds.Tables[0].Rows.Count != 0)
             {
                 foreach (ListItem item in Menu_Order.Items)
@@ -210,7 +210,7 @@ namespace CalmeTix.SystemSet
         }
             #endregion
 
-        #region  Buttens
+        #region  Buttons
             
             //菜单添加
             protected void Btn_Add_Click(object sender, System.EventArgs e)
@@ -272,9 +272,9 @@ namespace CalmeTix.SystemSet
                 //判断是否在其父部门的子部门中
                 if (MechIDBack.Text.ToString().Length > 0)
                 {
-                    int MechIDBackNew = int.Parse(e.Node.Value);
+                    int iMenu_FathID = int.Parse(e.Node.Value);
                     System.Data.DataSet myds = new System.Data.DataSet();
-                    myds = mySub.Page_GetData("Tbl_SysMenu_Info", "*", "ID", 1, 1, 0, 1, " ID=" + MechIDBackNew.ToString() + " and ID in (select ID from dbo.f_getSysMenuChild(" + int.Parse(MechIDBack.Text.ToString()).ToString() + "))");
+                    myds = mySub.Page_GetData("Tbl_SysMenu_Info", "*", "ID", 1, 1, 0, 1, " ID=" + iMenu_FathID.ToString() + " and ID in (select ID from dbo.f_getSysMenuChild(" + int.Parse(MechIDBack.Text.ToString()).ToString() + "))");
                     if (myds.Tables[0].Rows.Count != 0)
                     {
                         EditOK.Text = "1";

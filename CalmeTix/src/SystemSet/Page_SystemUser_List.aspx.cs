@@ -173,7 +173,7 @@ namespace CalmeTix.SystemSet
 
             #region 获取数据
             DataSet dsPage = new DataSet();                  //查询出的系统用户基本信息
-            int sUser_ID;                                         //记录ID
+            int iUser_ID;                                         //记录ID
 
             dsPage = mySub.Page_GetData("Tbl_SysUser_Info", "*", "Empl_AddTime", iPage_Contain, IntPage, 0, 1, sWhere);
 
@@ -183,7 +183,7 @@ namespace CalmeTix.SystemSet
                 for (int i = 0; i < dsPage.Tables[0].Rows.Count; i++)
                 {
                     //数据项的ID值
-                    sUser_ID = int.Parse(dsPage.Tables[0].Rows[i]["ID"].ToString());
+                    iUser_ID = int.Parse(dsPage.Tables[0].Rows[i]["ID"].ToString());
 
                     //判断决定是否换色
                     if (i % 2 == 0)
@@ -191,7 +191,7 @@ namespace CalmeTix.SystemSet
                     else
                         ReStr.Append("<tr bgcolor='#dee5fa' onclick='pickrow(this);' style='cursor:hand' onmouseover=\"this.style.backgroundColor='#f1f1f1'\" onmouseout=\"this.style.backgroundColor='#dee5fa'\">");
 
-                    ReStr.Append("<td height='30' class='tbl_2line_br'><div align='center'><input name='User_IDCheck:" + sUser_ID.ToString() + "' type='checkbox' value='" + sUser_ID + "' onclick='javascript:checkOne(this);'>");
+                    ReStr.Append("<td height='30' class='tbl_2line_br'><div align='center'><input name='User_IDCheck:" + iUser_ID.ToString() + "' type='checkbox' value='" + iUser_ID + "' onclick='javascript:checkOne(this);'>");
 
                     //输出用户基本信息
                     ReStr.Append("<td height='30' class='tbl_2line_br'><div align='left'>&nbsp;" + Server.HtmlEncode(dsPage.Tables[0].Rows[i]["Empl_Code"].ToString()) + "</a></div></td>");
@@ -205,27 +205,27 @@ namespace CalmeTix.SystemSet
 
                 #region 分页相关
                 DataSet dsPageCount = new DataSet();                  //查询出的系统用户基本信息的计数
-                int iPageCount = 0;                                     //总记录数
-                int iPageIndex = 0;                                     //总页数      确认总页数有多少页
+                int iTotal = 0;                                     //总记录数
+                int iPageCount = 0;                                     //总页数      确认总页数有多少页
 
                 //注意：: 在总记录是页面容量的整数倍的时候，分页小于应该有的分页几页
                 dsPageCount = mySub.Page_GetData("Tbl_SysUser_Info", "*", "Empl_AddTime", 3, 1, 1, 1, sWhere);
-                if (dsPageCount.Tables[0].Rows.Count != 0) iPageCount = int.Parse(dsPageCount.Tables[0].Rows[0]["Total"].ToString());
-                if (iPageCount % iPage_Contain == 0) iPageIndex = iPageCount / iPage_Contain; else iPageIndex = iPageCount / iPage_Contain + 1;
+                if (dsPageCount.Tables[0].Rows.Count != 0) iTotal = int.Parse(dsPageCount.Tables[0].Rows[0]["Total"].ToString());
+                if (iTotal % iPage_Contain == 0) iPageCount = iTotal / iPage_Contain; else iPageCount = iTotal / iPage_Contain + 1;
                 #endregion
 
                 #region 翻页按钮 首页 上一页 下一页 尾页
                 ReStr.Append("<tr>");
-                ReStr.Append("<td height='30' colspan='6' bgcolor='#ffffff'><div align='right'>&nbsp;&nbsp;&nbsp;&nbsp;共" + iPageCount + "条记录&nbsp;&nbsp;&nbsp;&nbsp;");
+                ReStr.Append("<td height='30' colspan='6' bgcolor='#ffffff'><div align='right'>&nbsp;&nbsp;&nbsp;&nbsp;共" + iTotal + "条记录&nbsp;&nbsp;&nbsp;&nbsp;");
 
-                if (IntPage == 1 && iPageIndex > 1)
-                    ReStr.Append("第" + IntPage + "页/共" + iPageIndex + "页&nbsp;&nbsp;首页&nbsp;&nbsp;上一页&nbsp;&nbsp;<a href='?page=" + (IntPage + 1) + strpara + "'>下一页</a>&nbsp;&nbsp;<a href='?page=" + iPageIndex + strpara + "'>尾页</a>&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;");
-                else if (iPageIndex == 1)
-                    ReStr.Append("第" + IntPage + "页/共" + iPageIndex + "页&nbsp;&nbsp;首页&nbsp;&nbsp;上一页&nbsp;&nbsp;下一页&nbsp;&nbsp;尾页&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;");
-                else if (IntPage == iPageIndex && iPageIndex != 1)
-                    ReStr.Append("第" + IntPage + "页/共" + iPageIndex + "页&nbsp;&nbsp;<a href='?page=1" + strpara + "'>首页</a>&nbsp;&nbsp;<a href='?page=" + (IntPage - 1).ToString() + strpara + "'>上一页</a>&nbsp;&nbsp;下一页&nbsp;&nbsp;尾页&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;");
+                if (IntPage == 1 && iPageCount > 1)
+                    ReStr.Append("第" + IntPage + "页/共" + iPageCount + "页&nbsp;&nbsp;首页&nbsp;&nbsp;上一页&nbsp;&nbsp;<a href='?page=" + (IntPage + 1) + strpara + "'>下一页</a>&nbsp;&nbsp;<a href='?page=" + iPageCount + strpara + "'>尾页</a>&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;");
+                else if (iPageCount == 1)
+                    ReStr.Append("第" + IntPage + "页/共" + iPageCount + "页&nbsp;&nbsp;首页&nbsp;&nbsp;上一页&nbsp;&nbsp;下一页&nbsp;&nbsp;尾页&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;");
+                else if (IntPage == iPageCount && iPageCount != 1)
+                    ReStr.Append("第" + IntPage + "页/共" + iPageCount + "页&nbsp;&nbsp;<a href='?page=1" + strpara + "'>首页</a>&nbsp;&nbsp;<a href='?page=" + (IntPage - 1).ToString() + strpara + "'>上一页</a>&nbsp;&nbsp;下一页&nbsp;&nbsp;尾页&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;");
                 else
-                    ReStr.Append("第" + IntPage + "页/共" + iPageIndex + "页&nbsp;&nbsp;<a href='?page=1" + strpara + "'>首页</a>&nbsp;&nbsp;<a href='?page=" + (IntPage - 1).ToString() + strpara + "'>上一页</a>&nbsp;&nbsp;<a href='?page=" + (IntPage + 1).ToString() + strpara + "'>下一页</a>&nbsp;&nbsp;<a href='?page=" + iPageIndex + strpara + "'>尾页</a>&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;");
+                    ReStr.Append("第" + IntPage + "页/共" + iPageCount + "页&nbsp;&nbsp;<a href='?page=1" + strpara + "'>首页</a>&nbsp;&nbsp;<a href='?page=" + (IntPage - 1).ToString() + strpara + "'>上一页</a>&nbsp;&nbsp;<a href='?page=" + (IntPage + 1).ToString() + strpara + "'>下一页</a>&nbsp;&nbsp;<a href='?page=" + iPageCount + strpara + "'>尾页</a>&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;&nbsp;");
 
                 ReStr.Append("</div></td></tr></table>");
                 #endregion
