@@ -37,18 +37,18 @@ namespace CalmeTix.FileManage
                 BuildTree();
                 BuildTree2();
                 #endregion
-                int iMech_ID = 1;
+                int iFile_ID = 1;
 
                 if (Request["Mech_ID"] != null && Request["Mech_ID"].Length > 0)
                 {
-                    iMech_ID = int.Parse(mySub.GetRightPara(1, "Mech_ID"));
+                    iFile_ID = int.Parse(mySub.GetRightPara(1, "Mech_ID"));
                     Btn_Edit.Visible = true;
-                    MechIDBack.Text = iMech_ID.ToString();
+                    MechIDBack.Text = iFile_ID.ToString();
                     Btn_Add.Visible = false;
                     Btn_Edit.Visible = true;
                     Btn_Del.Visible = true;
                     Btn_Cancel.Visible = true;
-                    ShowMechInfo(iMech_ID);
+                    ShowFolderInfo(iFile_ID);
                 }
                 else
                 {
@@ -61,14 +61,14 @@ namespace CalmeTix.FileManage
         }
 
         /// <summary>
-        /// 显示机构信息
+        /// 显示文件夹信息
         /// </summary>
-        /// <param name="Mech_ID">机构ID</param>
-        void ShowMechInfo(int Mech_ID)
+        /// <param name="File_ID">文件夹ID</param>
+        void ShowFolderInfo(int File_ID)
         {
             DataSet myDataSet = new DataSet();
             DataSet myDes = new DataSet();
-            myDataSet = mySub.Page_GetData("Tbl_File_Info", "*", "ID", 1, 1, 0, 1, " ID=" + Mech_ID.ToString() + " and Empl_Code='" + sEmpl_Code.Replace("'", "''") + "'");
+            myDataSet = mySub.Page_GetData("Tbl_File_Info", "*", "ID", 1, 1, 0, 1, " ID=" + File_ID.ToString() + " and Empl_Code='" + sEmpl_Code.Replace("'", "''") + "'");
             if (myDataSet.Tables[0].Rows.Count != 0)
             {
                 File_SaveName.Text = myDataSet.Tables[0].Rows[0]["File_SaveName"].ToString();
@@ -223,9 +223,9 @@ namespace CalmeTix.FileManage
             MechFathIDBack.Text = int.Parse(e.Node.Value).ToString();
             if (MechIDBack.Text.ToString().Length > 0)//编辑模式
             {
-                int iMech_ID = int.Parse(e.Node.Value);
+                int iFile_ID = int.Parse(e.Node.Value);
                 DataSet myDataSet = new DataSet();
-                myDataSet = mySub.Page_GetData("Tbl_File_Info", "*", "ID", 1, 1, 0, 1, " ID=" + iMech_ID.ToString() + " and ID in (select ID from dbo.f_getChildFile(" + int.Parse(MechIDBack.Text.ToString()).ToString() + "))");
+                myDataSet = mySub.Page_GetData("Tbl_File_Info", "*", "ID", 1, 1, 0, 1, " ID=" + iFile_ID.ToString() + " and ID in (select ID from dbo.f_getChildFile(" + int.Parse(MechIDBack.Text.ToString()).ToString() + "))");
                 if (myDataSet.Tables[0].Rows.Count != 0)
                 {
                     EditOK.Text = "1";//不可编辑

@@ -22,14 +22,14 @@ namespace CalmeTix.FileManage
         {
             Btn_Del.Attributes.Add("OnClick", "return winconfirm()");
             sEmpl_Code = User.Identity.Name.ToString().Split('_')[0];
-            Int32 IntMech_ID = 0;
+            Int32 IntFile_ID = 0;
             if (!this.Page.IsPostBack)
             {
                 if (Request["Mech_ID"] != null && Request["Mech_ID"].Length > 0)
                 {
-                    IntMech_ID = Int32.Parse(mySub.GetRightPara(1, "Mech_ID"));
-                    MechIDBack.Text = IntMech_ID.ToString();
-                    ShowFolderInfo(IntMech_ID);
+                    IntFile_ID = Int32.Parse(mySub.GetRightPara(1, "Mech_ID"));
+                    MechIDBack.Text = IntFile_ID.ToString();
+                    ShowFolderInfo(IntFile_ID);
                 }
                 else
                 {

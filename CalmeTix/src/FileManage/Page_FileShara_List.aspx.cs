@@ -68,11 +68,11 @@ namespace CalmeTix.FileManage
 						SFile_Name.Text="";
 					}
 				}
-				ShowUserInfo(iPage,iFath_ID,sSFile_Name,sEmpl_Code);
+				ShowFileInfo(iPage,iFath_ID,sSFile_Name,sEmpl_Code);
 			}
 		}
 		
-		private void ShowUserInfo(int IntPage,int iFath_ID,string sSFile_Name,string sEmpl_Code)
+		private void ShowFileInfo(int IntPage,int iFath_ID,string sSFile_Name,string sEmpl_Code)
 		{
 			string sUrlCode=Server.UrlEncode(sEmpl_Code);
 			string sExtPara="&Fath_ID="+iFath_ID.ToString()+"&File_Name="+Server.UrlEncode(sSFile_Name)+"&Empl_Code="+sUrlCode;
@@ -145,20 +145,20 @@ namespace CalmeTix.FileManage
 				sbContrl.Append("<td height='30' class='tbl_1line_b' colspan='5'><div align='left'><a href='Page_FileShara_List.aspx?Empl_Code="+sUrlCode+"&Fath_ID="+iGreatID.ToString()+"' title='返回上级菜单'>返回上级菜单...</a></div></td>");
 				sbContrl.Append("</tr>");
 			}
-			int iUser_ID=0;
+			int iFile_ID=0;
 			tds=mySub.Page_GetData("Tbl_File_Info","*","File_Type,ID",iPage_Contain,IntPage,0,1,sWhere);
 			if(tds.Tables[0].Rows.Count>0)
 			{
 				int iType=0;//0为文件夹，其他为文件
 				string showFType=string.Empty;
-				string showUserName=string.Empty;
+				string showFileName=string.Empty;
 				int iFile_Status=0;//共享状态
 				string showFileShara=string.Empty;
 				string showSiz=string.Empty;
 				int iSize=0;
 				for(int i=0;i<tds.Tables[0].Rows.Count;i++)
 				{
-					iUser_ID=int.Parse(tds.Tables[0].Rows[i]["ID"].ToString());
+					iFile_ID=int.Parse(tds.Tables[0].Rows[i]["ID"].ToString());
 					iType=int.Parse(tds.Tables[0].Rows[i]["File_Type"].ToString());
 					iFile_Status=int.Parse(tds.Tables[0].Rows[i]["File_Status"].ToString());
 					if(iFile_Status==0)
@@ -169,15 +169,15 @@ namespace CalmeTix.FileManage
 					if(iType==0)
 					{
 						//文件夹
-						showFType="<a href='Page_FileShara_List.aspx?Empl_Code="+sUrlCode+"&Fath_ID="+iUser_ID.ToString()+"' title='点击进入该文件夹'><img src='../Images/FileFlode.png' border='0'></a>";
-						showUserName="<a href='Page_FileShara_List.aspx?Empl_Code="+sUrlCode+"&Fath_ID="+iUser_ID.ToString()+"' title='点击进入该文件夹'>"+Server.HtmlEncode(tds.Tables[0].Rows[i]["File_RealName"].ToString())+"</a>";
+						showFType="<a href='Page_FileShara_List.aspx?Empl_Code="+sUrlCode+"&Fath_ID="+iFile_ID.ToString()+"' title='点击进入该文件夹'><img src='../Images/FileFlode.png' border='0'></a>";
+						showFileName="<a href='Page_FileShara_List.aspx?Empl_Code="+sUrlCode+"&Fath_ID="+iFile_ID.ToString()+"' title='点击进入该文件夹'>"+Server.HtmlEncode(tds.Tables[0].Rows[i]["File_RealName"].ToString())+"</a>";
 						showSiz="&nbsp;";
 					}
 					else
 					{
 						//文件
 						showFType="<img src='../Images/File.png' border='0'>";
-						showUserName=Server.HtmlEncode(tds.Tables[0].Rows[i]["File_RealName"].ToString());
+						showFileName=Server.HtmlEncode(tds.Tables[0].Rows[i]["File_RealName"].ToString());
 						iSize=int.Parse(tds.Tables[0].Rows[i]["File_Size"].ToString());
 						if(iSize<1024)
 						{
@@ -199,9 +199,9 @@ namespace CalmeTix.FileManage
 						sbContrl.Append("<tr bgcolor='#ffffff'onclick='pickrow(this,"+iType.ToString()+");' style='cursor:hand' onmouseover=\"this.style.backgroundColor='#f1f1f1'\" onmouseout=\"this.style.backgroundColor='#ffffff'\">");
 					else
 						sbContrl.Append("<tr bgcolor='#dee5fa'onclick='pickrow(this,"+iType.ToString()+");' style='cursor:hand' onmouseover=\"this.style.backgroundColor='#f1f1f1'\" onmouseout=\"this.style.backgroundColor='#dee5fa'\">");
-					sbContrl.Append("<td height='30' width='50' class='tbl_2line_br'><div align='center'><input name='User_IDCheck:"+iUser_ID.ToString()+"' type='checkbox' value='"+iUser_ID+"' onclick='javascript:checkOne(this,"+iType.ToString()+");'></div></td>");
+					sbContrl.Append("<td height='30' width='50' class='tbl_2line_br'><div align='center'><input name='User_IDCheck:"+iFile_ID.ToString()+"' type='checkbox' value='"+iFile_ID+"' onclick='javascript:checkOne(this,"+iType.ToString()+");'></div></td>");
 					sbContrl.Append("<td height='30' class='tbl_2line_br'><div align='left'>&nbsp;"+showFType.ToString()+"</div></td>");
-					sbContrl.Append("<td height='30' class='tbl_2line_br'><div align='left'>&nbsp;"+showUserName.ToString()+"</div></td>");
+					sbContrl.Append("<td height='30' class='tbl_2line_br'><div align='left'>&nbsp;"+showFileName.ToString()+"</div></td>");
 					sbContrl.Append("<td height='30' class='tbl_2line_br'><div align='left'>&nbsp;"+showSiz.ToString()+"</div></td>");
 					sbContrl.Append("<td height='30' class='tbl_2line_br'><div align='left'>&nbsp;"+tds.Tables[0].Rows[i]["File_AddTime"].ToString()+"</div></td>");
 					sbContrl.Append("<td height='30' class='tbl_1line_b'><div align='left'>&nbsp;"+showFileShara.ToString()+"</div></td>");
@@ -265,7 +265,7 @@ namespace CalmeTix.FileManage
 
 		protected void Btn_Search_Click(object sender, System.EventArgs e)
 		{
-			ShowUserInfo(1,int.Parse(FathIDBack.Text.ToString()),SFile_Name.Text.ToString(),EmplCodeBack.Text.ToString());			
+			ShowFileInfo(1,int.Parse(FathIDBack.Text.ToString()),SFile_Name.Text.ToString(),EmplCodeBack.Text.ToString());			
 		}
 	}
 }

@@ -36,26 +36,26 @@ namespace CalmeTix.FileManage
                 sEmpl_Code = arrUsrName[0].ToString();                
                 Empl_Code.Text = sEmpl_Code.ToString();
 
-                int Book_ID = 0;
+                int iFath_ID = 0;
                 if (Request["Mech_ID"] != null && Request["Mech_ID"].Length > 0)
                 {
-                    Book_ID = Int32.Parse(mySub.GetRightPara(1, "Mech_ID"));
+                    iFath_ID = Int32.Parse(mySub.GetRightPara(1, "Mech_ID"));
                 }
                 else
                 {
-                    Book_ID = 0;
+                    iFath_ID = 0;
                 }
 
-                if (Book_ID == 0)
+                if (iFath_ID == 0)
                 {
-                    Book_ID = mySub.Sub_File_GetBootIDByCode(sEmpl_Code);
+                    iFath_ID = mySub.Sub_File_GetBootIDByCode(sEmpl_Code);
                 }
-                if (Book_ID == 0)
+                if (iFath_ID == 0)
                 {
                     Alert_GoURL("您暂无文件管理功能", "/Main.aspx");
                 }
 
-                MechIDBack.Text = Book_ID.ToString();
+                MechIDBack.Text = iFath_ID.ToString();
             }
         }
 
@@ -63,9 +63,9 @@ namespace CalmeTix.FileManage
         {
             Upload.Enabled = false;
 
-            string sFileNameOUL = AttachFile.FileName;
+            string sFileRealName = AttachFile.FileName;
 
-            string beginExt = Path.GetExtension(sFileNameOUL); //上传文件的文件名后缀
+            string beginExt = Path.GetExtension(sFileRealName); //上传文件的文件名后缀
             string sSavePath = string.Empty;
             string finallyFileName = RandomFileName() + beginExt;   //组合后的随机数
 
@@ -91,9 +91,9 @@ namespace CalmeTix.FileManage
 
                     AttachFile.MoveTo(sSavePath, MoveToOptions.Overwrite);
 
-                    string fileaddredss = getFileSize(sSavePath);
-                    mySub.Sub_File_InfoManager(Empl_Code.Text, Int32.Parse(MechIDBack.Text.ToString()), 1, fileaddredss, Empl_Code.Text.ToString() + "/" + sSaveDate + "/"+ finallyFileName
-                        , sFileNameOUL, 0);
+                    string sFileSize = getFileSize(sSavePath);
+                    mySub.Sub_File_InfoManager(Empl_Code.Text, Int32.Parse(MechIDBack.Text.ToString()), 1, sFileSize, Empl_Code.Text.ToString() + "/" + sSaveDate + "/"+ finallyFileName
+                        , sFileRealName, 0);
 
                     Alert_GoURL("新增文件成功!", "Page_File_Add.aspx?Mech_ID=" + MechIDBack.Text.ToString());
                 }

@@ -37,8 +37,8 @@ namespace CalmeTix.FileManage
 			Btn_Shara.Attributes.Add("OnClick","return checkShara()");
 			Btn_NoShara.Attributes.Add("OnClick","return checkNoShara()");
 
-			string strIDs = User.Identity.Name.ToString();
-			string [] arUserLogin = strIDs.Split('_');
+			string strUserLogin = User.Identity.Name.ToString();
+			string [] arUserLogin = strUserLogin.Split('_');
 			sEmpl_Code = arUserLogin[0].ToString();
 
 			if (!this.IsPostBack)
@@ -74,23 +74,23 @@ namespace CalmeTix.FileManage
 
 				}
 
-				ShowUserInfo(IntPage,iFath_ID,sSFile_Name);
+				ShowFileInfo(IntPage,iFath_ID,sSFile_Name);
 			}
 		}
 
 
 
-		private void ShowUserInfo(int IntPage,int iFath_ID,string sSFile_Name)
+		private void ShowFileInfo(int IntPage,int iFath_ID,string sSFile_Name)
 		{
 			//'===========定义
 			string sSearch="&Fath_ID="+iFath_ID.ToString()+"&File_Name="+Server.UrlEncode(sSFile_Name);//搜索文本
-			string s_Temp=string.Empty;//临时存放字符
+			string s_Where=string.Empty;//查询条件
 			DataSet ds =new DataSet();
 			int iResult=0;//返回值
 			int iRootFath_ID=0;//根目录的父id
 
 			//'返回顶级菜单的ID
-			ds=mySub.Page_GetData("Tbl_File_Info","*","ID",1,1,0,1," File_Status!=99 and Empl_Code='"+ sEmpl_Code + "' and Fath_ID=0");;
+			ds=mySub.Page_GetData("Tbl_File_Info","*","ID",1,1,0,1," File_Status!=99 and Empl_Code='"+ sEmpl_Code + "' and Fath_ID=0");
 			if(ds.Tables[0].Rows.Count>0)
 			{
 				iRootFath_ID=int.Parse(ds.Tables[0].Rows[0]["ID"].ToString());
@@ -133,11 +133,11 @@ namespace CalmeTix.FileManage
 			sFile_PathStr="<font color='#ff0000'>" + sFile_PathStr + "</font>";
 
 			//'==========查询条件
-			s_Temp=" Empl_Code='"+sEmpl_Code.ToString()+"' and File_Status!=99 and Fath_ID=" + iFath_ID.ToString();
+			s_Where=" Empl_Code='"+sEmpl_Code.ToString()+"' and File_Status!=99 and Fath_ID=" + iFath_ID.ToString();
 
 			if(sSFile_Name.Length>0)
 			{
-				s_Temp=" Empl_Code='"+sEmpl_Code.ToString()+"' and File_Status!=99 and File_RealName like '%"+ sSFile_Name.Replace("'","''") +"%'";
+				s_Where=" Empl_Code='"+sEmpl_Code.ToString()+"' and File_Status!=99 and File_RealName like '%"+ sSFile_Name.Replace("'","''") +"%'";
 
 			}
 			//'//拼接输入字符串
@@ -180,7 +180,7 @@ namespace CalmeTix.FileManage
 			int i_FileSize=0;//文件大小
 
 			//==============当前文件夹及文件信息
-			ds=mySub.Page_GetData("Tbl_File_Info","*","File_Type,ID",iPage_Contain,IntPage,0,1,s_Temp);
+			ds=mySub.Page_GetData("Tbl_File_Info","*","File_Type,ID",iPage_Contain,IntPage,0,1,s_Where);
 			
 			if(ds.Tables[0].Rows.Count>0)
 			{	
@@ -245,7 +245,7 @@ namespace CalmeTix.FileManage
 				int total=0;//总记录
 				int iPageCount=0;//总页数
 
-				dt=mySub.Page_GetData("Tbl_File_Info","*","File_Type,ID",3,1,1,1,s_Temp);
+				dt=mySub.Page_GetData("Tbl_File_Info","*","File_Type,ID",3,1,1,1,s_Where);
 			
 
 				if(dt.Tables[0].Rows.Count!=0)
@@ -332,7 +332,7 @@ namespace CalmeTix.FileManage
 
 		protected void Btn_Search_Click(object sender, System.EventArgs e)
 		{
-			ShowUserInfo(1,int.Parse(FathIDBack.Text.ToString()),SFile_Name.Text.ToString());
+			ShowFileInfo(1,int.Parse(FathIDBack.Text.ToString()),SFile_Name.Text.ToString());
 		}
 
 	

@@ -53,19 +53,19 @@ namespace CalmeTix.FileManage
                 Empl_Code.Text = sEmpl_Code.ToString();
 
 
-                String dir = string.Empty;
-                String strdir = string.Empty;
+                String sIDList = string.Empty;
+                String sFileList = string.Empty;
 
                 if (Request["File_List"] != null && System.Text.RegularExpressions.Regex.IsMatch(Request["File_List"], "[0-9]"))
                 {
-                  dir = mySub.GetRightPara(0, "File_List");
-                  dir = System.Text.RegularExpressions.Regex.Replace(dir, "[^0-9,]", "");
-                  strdir = dir;
-                  dir = dir.Replace(",,", ",");
-                  dir = "0" + dir + "0";
+                  sIDList = mySub.GetRightPara(0, "File_List");
+                  sIDList = System.Text.RegularExpressions.Regex.Replace(sIDList, "[^0-9,]", "");
+                  sFileList = sIDList;
+                  sIDList = sIDList.Replace(",,", ",");
+                  sIDList = "0" + sIDList + "0";
             
-                  ShowFileInfo(dir);
-                  File_ListString.Text = strdir;
+                  ShowFileInfo(sIDList);
+                  File_ListString.Text = sFileList;
                   FathIDBack.Text = iFath_ID.ToString();
                   //添加函数
                   buildTree();
@@ -131,14 +131,14 @@ namespace CalmeTix.FileManage
         { 
     
             //连接数据库
-            string DirStr = string.Empty;
-            DirStr = File_ListString.Text.ToString();
-            DirStr = DirStr.Replace(",,", ",");
-            DirStr = DirStr.Substring(1, DirStr.Length - 2);
-            File_ListString.Text = DirStr.ToString();
+            string sIDList = string.Empty;
+            sIDList = File_ListString.Text.ToString();
+            sIDList = sIDList.Replace(",,", ",");
+            sIDList = sIDList.Substring(1, sIDList.Length - 2);
+            File_ListString.Text = sIDList.ToString();
 
             System.Data.DataSet myds = new System.Data.DataSet();
-            myds = mySub.Page_GetData("Tbl_File_Info", "*", "ID", 1000, 1, 0, 0, " ID not in(" + DirStr.ToString() + ") and File_Status!=99 and File_Type=0 and Empl_Code='" + Empl_Code.Text.ToString().Replace("'", "''") + "' and Fath_ID not in(" + DirStr.ToString() + ")");
+            myds = mySub.Page_GetData("Tbl_File_Info", "*", "ID", 1000, 1, 0, 0, " ID not in(" + sIDList.ToString() + ") and File_Status!=99 and File_Type=0 and Empl_Code='" + Empl_Code.Text.ToString().Replace("'", "''") + "' and Fath_ID not in(" + sIDList.ToString() + ")");
             //设置关联
             myds.Relations.Add("SortRelation", myds.Tables[0].Columns["ID"], myds.Tables[0].Columns["Fath_ID"], false);
             foreach (DataRow row in myds.Tables[0].Rows)
