@@ -71,8 +71,8 @@ namespace CalmeTix.Login
 
             if (sInfo[0] == "usererror" || sInfo[0] == "pwderror" || sInfo[0] == "noacount")
             {
-                string sMessgages = sInfo[1];
-                RegisterStartupScript("alerm", "<script>alert('" + sMessgages + "')</script>");
+                string sMessages = sInfo[1];
+                RegisterStartupScript("alerm", "<script>alert('" + sMessages + "')</script>");
 
             }
             else
